@@ -1,0 +1,402 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Text;
+using System.Windows.Forms;
+using System.Windows;
+using System.Net.Sockets;
+using System.IO;
+
+namespace ConsoleInterface
+{
+	/// <summary>
+	/// One TCP connection to a target. The CRC table and buffer pool are static and shared by all
+	/// instances.
+	/// </summary>
+	public class SyncFileSocket
+	{
+		/// <summary>
+		/// Socket connected to the target
+		/// </summary>
+		private Socket mSocket;
+
+		/// <summary>
+		/// CRC Constant table
+		/// </summary>
+		private static uint[] mCRCTable;
+
+		/// <summary>
+		/// Manager for our preallocated buffers
+		/// </summary>
+		private static BufferPoolMgr mBufferPoolMgr = new BufferPoolMgr();
+
+		/// <summary>
+		/// Completion callback for BeginSend. Runs on a thread-pool thread, and the buffer goes
+		/// back to the pool only when the last pending send releases it.
+		/// </summary>
+		private void OnSend(IAsyncResult Result)
+		{
+			int NumBytes;
+			SocketError ErrorCode;
+			Buffer WorkBuffer = null;
+			WorkBuffer = (Buffer)Result.AsyncState;
+			// The error code is read but not acted on. The buffer is released whether or not the
+			// send succeeded.
+			NumBytes = mSocket.EndSend(Result, out ErrorCode);
+			// Send complete, return the buffer to our buffer pool if it is the last send
+			if (WorkBuffer.Release() == 0)
+			{
+				mBufferPoolMgr.ReturnBuffer(WorkBuffer);
+			}
+		}
+
+		/// <summary>
+		/// Calculates the CRC of the buffer
+		/// </summary>
+		/// <param name="Bytes">
+		/// Byte buffer to compute CRC off
+		/// </param>
+		/// <param name="NumBytes">
+		/// Number of bytes to use
+		/// </param>
+		/// <param name="CRC">
+		/// Stored CRC value, becomes updated to current with the value of the current buffer
+		/// </param>
+		protected unsafe static void CalcCRC(Buffer Bytes, int NumBytes, ref uint CRC)
+		{
+			// MSB-first table-driven CRC-32. Chaining calls with the returned CRC gives the same
+			// result as a single call over the whole stream.
+			int Index;
+
+			// The value is inverted in and out, so the caller starts with 0 and receives a
+			// finalized CRC after each chunk.
+			CRC = (uint)~CRC;
+			for (Index = 0; Index < NumBytes; ++Index)
+			{
+				// The top byte of the running CRC, XORed with the next input byte, selects the
+				// table entry.
+				CRC = (uint)((CRC << 8) ^ mCRCTable[((int)(CRC >> 24)) ^ Bytes[Index]]);
+			}
+			CRC = (uint)~CRC;
+		}
+
+		/// <summary>
+		/// Initializes the crc table from the same constants as found in the native code
+		/// </summary>
+		protected static void InitializeCRCTable()
+		{
+			// Builds the 256-entry MSB-first table for the polynomial below. The table is rebuilt
+			// on every SyncFiles call, which gives the same contents each time.
+			uint LocCRC;
+			uint BitIndex;
+			uint CurIndex;
+			uint CRCPolynomial = 0x04c11db7;
+			mCRCTable = new uint[256];
+			for (CurIndex = 0; CurIndex < 256; ++CurIndex)
+			{
+				LocCRC = (CurIndex << 24);
+				// Eight shifts consume one byte. The polynomial is XORed in whenever the bit
+				// shifted out is set.
+				for (BitIndex = 8; BitIndex > 0; --BitIndex)
+				{
+					if ((LocCRC & 0x80000000) != 0)
+						LocCRC = (LocCRC << 1) ^ CRCPolynomial;
+					else
+						LocCRC = (LocCRC << 1);
+				}
+				mCRCTable[CurIndex] = LocCRC;
+			}
+		}
+
+		/// <summary>
+		/// Reconnects from scratch each time and drops any previous socket first. Failures are
+		/// logged in red through BuildSettings and return false instead of throwing.
+		/// </summary>
+		public bool Connect(string Host, TOCSettings BuildSettings)
+		{
+			Exception LastEx = null;
+			const int Port = 21408;
+			bool bRetVal = true;
+			if (Host == null)
+			{
+				throw new ArgumentNullException("Host");
+			}
+			try
+			{
+				if (mSocket != null)
+				{
+					if (mSocket.Connected)
+					{
+						mSocket.Close();
+					}
+					if (mSocket != null)
+					{
+						((IDisposable)mSocket).Dispose();
+					}
+					mSocket = null;
+				}
+				// IPv4 only, so a host that resolves only to IPv6 will fail to connect.
+				mSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+				mSocket.Connect(Host, Port);
+			}
+			catch (Exception CaughtEx)
+			{
+				LastEx = CaughtEx;
+				BuildSettings.WriteLine(Color.Red, LastEx.ToString());
+				bRetVal = false;
+			}
+			return bRetVal;
+		}
+
+		/// <summary>
+		/// A blocking send. It returns true only when the full array was accepted, and false when
+		/// not connected.
+		/// </summary>
+		public bool SendBytes(byte[] Bytes)
+		{
+			bool bRetVal;
+			if ((mSocket == null) || (mSocket.Connected == false))
+			{
+				bRetVal = false;
+			}
+			else
+			{
+				bRetVal = mSocket.Send(Bytes).Equals(Bytes.Length);
+			}
+			return bRetVal;
+		}
+
+		/// <summary>
+		/// The caller must have called AddRef on Bytes before this call, because OnSend releases
+		/// one reference. When not connected, no send is queued and that reference is never
+		/// released.
+		/// </summary>
+		public bool SendBytesAsync(Buffer Bytes, int NumBytes)
+		{
+			bool bRetVal;
+			if ((mSocket == null) || (mSocket.Connected == false))
+			{
+				bRetVal = false;
+			}
+			else
+			{
+				mSocket.BeginSend(Bytes.Array, Bytes.Offset, NumBytes, 0, new AsyncCallback(OnSend), Bytes);
+				bRetVal = true;
+			}
+			return bRetVal;
+		}
+
+		public bool SendInt32(Int32 Value)
+		{
+			// BitConverter uses the machine's byte order, which is little-endian on Windows, and
+			// the receiver must expect the same order.
+			bool bRetVal = SendBytes(BitConverter.GetBytes(Value));
+			return bRetVal;
+		}
+
+		public bool SendUInt32(UInt32 Value)
+		{
+			bool bRetVal = SendBytes(BitConverter.GetBytes(Value));
+			return bRetVal;
+		}
+
+		public bool SendString(string Value)
+		{
+			if (Value == null)
+			{
+				throw new ArgumentNullException("Value");
+			}
+			bool bRetVal;
+			// Wire format is a 4-byte length in bytes followed by the UTF-8 bytes, with no
+			// terminator. Example: "FILE" is sent as 04 00 00 00 then the 4 bytes.
+			byte[] StringBytes = Encoding.UTF8.GetBytes(Value);
+			if (SendInt32(StringBytes.Length) == false)
+			{
+				bRetVal = false;
+			}
+			else
+			{
+				bRetVal = SendBytes(StringBytes);
+			}
+			return bRetVal;
+		}
+
+		/// <summary>
+		/// Loops until exactly NumBytes have arrived. Returns false if the peer closes early, and
+		/// the buffer then holds partial data.
+		/// </summary>
+		public bool ReceiveBytes(byte[] Bytes, int NumBytes)
+		{
+			int NumBytesRecvd;
+			int NumBytesThisRead;
+			bool bRetVal;
+			if ((mSocket == null) || (mSocket.Connected == false))
+			{
+				bRetVal = false;
+			}
+			else
+			{
+				NumBytesRecvd = 0;
+				while (NumBytesRecvd < NumBytes)
+				{
+					NumBytesThisRead = mSocket.Receive(Bytes, NumBytesRecvd, NumBytes - NumBytesRecvd, SocketFlags.None);
+					NumBytesRecvd += NumBytesThisRead;
+					if (mSocket.Connected == false || NumBytesThisRead == 0)
+					{
+						return false;
+					}
+				}
+				bRetVal = true;
+			}
+			return bRetVal;
+		}
+
+		public bool ReceiveInt32(ref Int32 OutValue)
+		{
+			byte[] Bytes = null;
+			Bytes = new byte[4];
+			bool bRetVal = ReceiveBytes(Bytes, Bytes.Length);
+			if (bRetVal)
+			{
+				OutValue = BitConverter.ToInt32(Bytes, 0);
+			}
+			return bRetVal;
+		}
+
+		public bool ReceiveString(ref string OutValue)
+		{
+			byte[] Bytes = null;
+			bool bRetVal;
+			int NumBytesInString = new int();
+			bRetVal = false;
+			OutValue = string.Empty;
+			// A negative length is rejected, and OutValue stays empty.
+			if (ReceiveInt32(ref NumBytesInString) && NumBytesInString >= 0)
+			{
+				// Grow the string buffer only as data actually arrives
+				using (MemoryStream Received = new MemoryStream())
+				{
+					// Reads in chunks of at most 64 KiB, so a large claimed length does not
+					// allocate up front. A length of 0 gives a zero-size chunk and a single no-op
+					// read.
+					byte[] Chunk = new byte[Math.Min(NumBytesInString, 65536)];
+					int NumBytesLeft = NumBytesInString;
+					do
+					{
+						int NumBytesThisChunk = Math.Min(NumBytesLeft, Chunk.Length);
+						bRetVal = ReceiveBytes(Chunk, NumBytesThisChunk);
+						if (bRetVal)
+						{
+							Received.Write(Chunk, 0, NumBytesThisChunk);
+							NumBytesLeft -= NumBytesThisChunk;
+						}
+					}
+					while (bRetVal && NumBytesLeft > 0);
+					// Appends a zero byte, so the decoded string ends with a '\0' character.
+					Received.WriteByte(0);
+					Bytes = Received.ToArray();
+				}
+				if (bRetVal)
+				{
+					OutValue = Encoding.UTF8.GetString(Bytes);
+				}
+			}
+			return bRetVal;
+		}
+
+		/// <summary>
+		/// Syncs a list of files
+		/// </summary>
+		/// <param name="TOC">
+		/// The locations of files that will be synced
+		/// </param>
+		/// <param name="Connections">
+		/// The targets that we are syncing with
+		/// </param>
+		public unsafe static void SyncFiles(List<TOCInfo> TOC, SyncFileSocket[] Connections)
+		{
+			int NumBytesLeft;
+			int NumBytesRead;
+			SyncFileSocket Connection;
+			FileStream ReadStream;
+			TOCInfo TOCEntry = null;
+			ReadStream = null;
+			Connection = null;
+			Buffer WorkBuffer = null;
+			SyncFileSocket[] ConnectionsCopy = null;
+			SyncFileSocket TargetCon = null;
+			SyncFileSocket TargetCon2 = null;
+			// Don't do anything pointless
+			if (Connections.Length == 0)
+			{
+				return;
+			}
+			// Must run before any CalcCRC call, because the table is otherwise null.
+			InitializeCRCTable();
+			foreach (TOCInfo _TOCEntry_loopVar in TOC)
+			{
+				TOCEntry = _TOCEntry_loopVar;
+				try
+				{
+					ReadStream = new FileStream(TOCEntry.FileName, FileMode.Open, FileAccess.Read);
+					// The cast truncates files of 2 GiB or more.
+					NumBytesLeft = (int)ReadStream.Length;
+					// The CRC starts at 0 for each file, so every file's checksum is independent.
+					UInt32 CRC = 0;
+					ConnectionsCopy = Connections;
+					// Send the specified file information to the target
+					foreach (SyncFileSocket _Connection_loopVar in ConnectionsCopy)
+					{
+						Connection = _Connection_loopVar;
+						Connection.SendString("FILE");
+						Connection.SendString(TOCEntry.FileName);
+						Connection.SendInt32(NumBytesLeft);
+					}
+					// If the file shrinks while being read, EOF stops the loop and fewer bytes are
+					// sent than announced.
+					while (NumBytesLeft > 0)
+					{
+						// A fresh pooled buffer is taken for each chunk, because earlier buffers
+						// may still be in flight on async sends.
+						WorkBuffer = mBufferPoolMgr.GetBuffer();
+						NumBytesRead = ReadStream.Read(WorkBuffer.Array, WorkBuffer.Offset, WorkBuffer.Count);
+						// Stop reading on EOF
+						if (NumBytesRead == 0)
+						{
+							break;
+						}
+						NumBytesLeft -= NumBytesRead;
+						CalcCRC(WorkBuffer, NumBytesRead, ref CRC);
+						foreach (SyncFileSocket _Connection_loopVar2 in Connections)
+						{
+							TargetCon = _Connection_loopVar2;
+							// Update the number of references for this buffer by one
+							// this ensures that we don't try to release it too early
+							WorkBuffer.AddRef();
+							TargetCon.SendBytesAsync(WorkBuffer, NumBytesRead);
+						}
+					}
+					ConnectionsCopy = Connections;
+					foreach (SyncFileSocket _Connection_loopVar3 in ConnectionsCopy)
+					{
+						TargetCon2 = _Connection_loopVar3;
+						// The CRC is sent with a blocking send, so it can be on the wire before
+						// the queued async data finishes.
+						TargetCon2.SendUInt32(CRC);
+					}
+				}
+				catch (Exception)
+				{
+				}
+				finally
+				{
+					if (ReadStream != null)
+					{
+						ReadStream.Close();
+						ReadStream = null;
+					}
+				}
+			}
+		}
+	}
+}
