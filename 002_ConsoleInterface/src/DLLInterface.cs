@@ -197,12 +197,29 @@ namespace ConsoleInterface
 		/// </returns>
 		public static ConsoleInterface.PlatformType LoadPlatforms(PlatformType PlatformsToLoad)
 		{
-			// Order matters only for dialog and log order. PC and PCServer load the same library
-			// but are stored as separate entries.
-			PlatformsToLoad = LoadPlatform(PlatformsToLoad, PlatformType.PC, "Windows", "Windows");
-			PlatformsToLoad = LoadPlatform(PlatformsToLoad, PlatformType.Xbox360, "Xenon", "Xe");
-			PlatformsToLoad = LoadPlatform(PlatformsToLoad, PlatformType.PS3, "PS3", "PS3");
-			PlatformsToLoad = LoadPlatform(PlatformsToLoad, PlatformType.PCServer, "Windows", "Windows");
+			// The waiting dialog runs on its own thread until the platforms and their targets are in.
+			ManualResetEvent Alive = new ManualResetEvent(false);
+			Thread UIThread = new Thread(EnumeratingPlatformsUIThread);
+			UIThread.SetApartmentState(ApartmentState.STA);
+			UIThread.Start(Alive);
+			try
+			{
+				// Order matters only for dialog and log order. PC and PCServer load the same library
+				// but are stored as separate entries.
+				PlatformsToLoad = LoadPlatform(PlatformsToLoad, PlatformType.PC, "Windows", "Windows");
+				PlatformsToLoad = LoadPlatform(PlatformsToLoad, PlatformType.Xbox360, "Xenon", "Xe");
+				PlatformsToLoad = LoadPlatform(PlatformsToLoad, PlatformType.PS3, "PS3", "PS3");
+				PlatformsToLoad = LoadPlatform(PlatformsToLoad, PlatformType.PCServer, "Windows", "Windows");
+				foreach (Platform LoadedPlatform in mPlatforms.Values)
+				{
+					LoadedPlatform.EnumerateAvailableTargets();
+				}
+			}
+			finally
+			{
+				Alive.Set();
+				UIThread.Join();
+			}
 			PlatformType RetVal = PlatformsToLoad;
 			return RetVal;
 		}

@@ -343,7 +343,7 @@ namespace ConsoleInterface
             }
 
 			String GamePath = String.Format(@"{0}\", BuildSettings.GameName);
-			String RootFolder = System.IO.Path.GetFullPath(@"..");
+			String RootFolder = System.IO.Path.GetFullPath(@"..").Replace('/', '\\');
 			String BDir = System.IO.Path.Combine(RootFolder, GamePath);
 
             // Add the TOC to the file, for good measure.
@@ -851,9 +851,7 @@ namespace ConsoleInterface
 					// spaces, so paths containing spaces will not parse correctly.
 					Data = Line.Split( new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries );
 
-					// A line with exactly three fields gets past this check, then fails on
-					// Data[3], and the catch below throws away the whole old TOC.
-					if( Data.Length < 3 )
+					if( Data.Length < 4 )
 					{
 						continue;
 					}

@@ -35,8 +35,8 @@ namespace ConsoleInterface
     public partial class PlatformTarget
     {
         private Platform mOwner;
-        private Platform.TTYOutputDelegate mTTYCallback;
-        private Platform.CrashCallbackDelegate mCrashCallback;
+        private TTYOutputDelegate mTTYCallback;
+        private CrashCallbackDelegate mCrashCallback;
         private Dictionary<string, string> ExistingDirectories;
         private TargetHandle mHandle;
         internal TargetHandle Handle

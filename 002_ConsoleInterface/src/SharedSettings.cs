@@ -5,7 +5,7 @@ namespace ConsoleInterface
 {
 	/// <summary>
 	/// XML root for CookerSync.xml. Arrays default to empty so that missing elements do not leave
-	/// nulls, except KnownGames.
+	/// nulls.
 	/// </summary>
 	[Serializable()]
 	public class SharedSettings
@@ -13,11 +13,8 @@ namespace ConsoleInterface
 		[XmlArray()]
 		public TagSet[] TagSets = new TagSet[0];
 
-		/// <summary>
-		/// No initializer, so this stays null when the manifest has no KnownGames element.
-		/// </summary>
 		[XmlArray()]
-		public Tag[] KnownGames;
+		public Tag[] KnownGames = new Tag[0];
 
 		[XmlArray()]
 		public Tag[] KnownLanguages = new Tag[0];

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using System.Windows;
 using System.Net.Sockets;
 using System.IO;
+using System.Threading;
 
 namespace ConsoleInterface
 {
@@ -19,6 +20,12 @@ namespace ConsoleInterface
 		/// Socket connected to the target
 		/// </summary>
 		private Socket mSocket;
+
+		/// <summary>
+		/// Set while no async send is in flight on this connection. One send at a time keeps the
+		/// bytes on the wire in the order they are sent.
+		/// </summary>
+		private ManualResetEvent mSendIdle = new ManualResetEvent(true);
 
 		/// <summary>
 		/// CRC Constant table
@@ -48,6 +55,7 @@ namespace ConsoleInterface
 			{
 				mBufferPoolMgr.ReturnBuffer(WorkBuffer);
 			}
+			mSendIdle.Set();
 		}
 
 		/// <summary>
@@ -149,8 +157,8 @@ namespace ConsoleInterface
 		}
 
 		/// <summary>
-		/// A blocking send. It returns true only when the full array was accepted, and false when
-		/// not connected.
+		/// A blocking send, after any async send in flight. It returns true only when the full
+		/// array was accepted, and false when not connected.
 		/// </summary>
 		public bool SendBytes(byte[] Bytes)
 		{
@@ -161,6 +169,7 @@ namespace ConsoleInterface
 			}
 			else
 			{
+				mSendIdle.WaitOne();
 				bRetVal = mSocket.Send(Bytes).Equals(Bytes.Length);
 			}
 			return bRetVal;
@@ -180,6 +189,8 @@ namespace ConsoleInterface
 			}
 			else
 			{
+				mSendIdle.WaitOne();
+				mSendIdle.Reset();
 				mSocket.BeginSend(Bytes.Array, Bytes.Offset, NumBytes, 0, new AsyncCallback(OnSend), Bytes);
 				bRetVal = true;
 			}
@@ -292,8 +303,6 @@ namespace ConsoleInterface
 						}
 					}
 					while (bRetVal && NumBytesLeft > 0);
-					// Appends a zero byte, so the decoded string ends with a '\0' character.
-					Received.WriteByte(0);
 					Bytes = Received.ToArray();
 				}
 				if (bRetVal)
@@ -380,8 +389,8 @@ namespace ConsoleInterface
 					foreach (SyncFileSocket _Connection_loopVar3 in ConnectionsCopy)
 					{
 						TargetCon2 = _Connection_loopVar3;
-						// The CRC is sent with a blocking send, so it can be on the wire before
-						// the queued async data finishes.
+						// The blocking send waits for the connection's async chunks, so the CRC
+						// follows the data.
 						TargetCon2.SendUInt32(CRC);
 					}
 				}
