@@ -39,12 +39,11 @@ public sealed class TestGame : IDisposable
 	}
 
 	/// <summary>Writes a file below the root; the path may use backslashes.</summary>
-	public string Write(string RelativePath, string Text)
+	public void Write(string RelativePath, string Text)
 	{
-		string FullPath = Path.Combine(Root, RelativePath.Replace('\\', '/'));
+		string FullPath = PathOf(RelativePath);
 		Directory.CreateDirectory(Path.GetDirectoryName(FullPath));
 		File.WriteAllText(FullPath, Text);
-		return FullPath;
 	}
 
 	public string PathOf(string RelativePath)
