@@ -59,7 +59,6 @@ public class PlatformTests
 			Platform PC = Game.LoadPC();
 			TOCSettings BuildSettings = Game.Settings();
 			BuildSettings.DestinationPaths.Clear();
-			BuildSettings.ComputeCRC = false;
 			BuildSettings.TargetsToSync.Add("BETA");
 
 			Assert.True(PC.TargetSync(BuildSettings));

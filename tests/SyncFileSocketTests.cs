@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading.Tasks;
 using ConsoleInterface;
 using Xunit;
 using Buffer = ConsoleInterface.Buffer;
@@ -57,7 +58,7 @@ public class SyncFileSocketTests
 		Random Random = new Random(5);
 		List<TOCInfo> TOC = new List<TOCInfo>();
 		List<byte[]> Contents = new List<byte[]>();
-		foreach (int Size in new[] { 300000, 5000 })
+		foreach (int Size in new[] { 0, 1000000, 500000 })
 		{
 			byte[] Content = new byte[Size];
 			Random.NextBytes(Content);
@@ -71,22 +72,32 @@ public class SyncFileSocketTests
 		Listener.Start();
 		try
 		{
-			SyncFileSocket Connection = new SyncFileSocket();
-			Assert.True(Connection.Connect("127.0.0.1", Settings(new List<string>())));
-			using (TcpClient Target = Listener.AcceptTcpClient())
+			// Two connections, each with its own stream read in full while SyncFiles sends
+			SyncFileSocket[] Connections = { new SyncFileSocket(), new SyncFileSocket() };
+			TcpClient[] Targets = new TcpClient[Connections.Length];
+			for (int Index = 0; Index < Connections.Length; ++Index)
 			{
-				SyncFileSocket.SyncFiles(TOC, new[] { Connection });
-				Stream Stream = Target.GetStream();
-				Stream.ReadTimeout = 10000;
-				for (int Index = 0; Index < TOC.Count; ++Index)
-				{
-					Assert.Equal("FILE", ReadString(Stream));
-					Assert.Equal(TOC[Index].FileName, ReadString(Stream));
-					Assert.Equal(Contents[Index].Length, BitConverter.ToInt32(Read(Stream, 4), 0));
-					Assert.Equal(Contents[Index], Read(Stream, Contents[Index].Length));
-					Assert.Equal(CRC32(Contents[Index]), BitConverter.ToUInt32(Read(Stream, 4), 0));
-				}
+				Assert.True(Connections[Index].Connect("127.0.0.1", Settings(new List<string>())));
+				Targets[Index] = Listener.AcceptTcpClient();
 			}
+			Task[] Readers = Targets.Select(Target => Task.Run(() =>
+			{
+				using (Target)
+				{
+					Stream Stream = Target.GetStream();
+					Stream.ReadTimeout = 10000;
+					for (int Index = 0; Index < TOC.Count; ++Index)
+					{
+						Assert.Equal("FILE", ReadString(Stream));
+						Assert.Equal(TOC[Index].FileName, ReadString(Stream));
+						Assert.Equal(Contents[Index].Length, BitConverter.ToInt32(Read(Stream, 4), 0));
+						Assert.Equal(Contents[Index], Read(Stream, Contents[Index].Length));
+						Assert.Equal(CRC32(Contents[Index]), BitConverter.ToUInt32(Read(Stream, 4), 0));
+					}
+				}
+			})).ToArray();
+			SyncFileSocket.SyncFiles(TOC, Connections);
+			Task.WaitAll(Readers);
 		}
 		finally
 		{

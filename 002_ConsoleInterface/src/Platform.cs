@@ -899,8 +899,6 @@ namespace ConsoleInterface
 			BuildSettings.WriteLine(ColorGreen, "[GENERATING CRC STARTED]");
 			DateTime CRCStart = DateTime.UtcNow;
 
-			BinaryDirectory = System.IO.Path.Combine( BuildSettings.DestinationPaths[0], BuildSettings.TargetBaseDirectory );
-
 			foreach(TOCInfo TOCItem in TOC)
 			{
 				TOCCur = TOCItem;
@@ -918,6 +916,7 @@ namespace ConsoleInterface
 					// Substring(3) removes the leading "..\" from the console path before it is
 					// combined with the binary folder. Without an inverted copy the "..\" path is
 					// resolved against the current directory.
+					BinaryDirectory = System.IO.Path.Combine( BuildSettings.DestinationPaths[0], BuildSettings.TargetBaseDirectory );
 					SourcePath = System.IO.Path.Combine( BinaryDirectory, SourcePath.Substring( 3 ) );
 				}
 				

@@ -378,10 +378,13 @@ namespace ConsoleInterface
 						CalcCRC(WorkBuffer, NumBytesRead, ref CRC);
 						foreach (SyncFileSocket _Connection_loopVar2 in Connections)
 						{
-							TargetCon = _Connection_loopVar2;
 							// Update the number of references for this buffer by one
 							// this ensures that we don't try to release it too early
 							WorkBuffer.AddRef();
+						}
+						foreach (SyncFileSocket _Connection_loopVar2 in Connections)
+						{
+							TargetCon = _Connection_loopVar2;
 							TargetCon.SendBytesAsync(WorkBuffer, NumBytesRead);
 						}
 					}
