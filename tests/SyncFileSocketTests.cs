@@ -102,6 +102,7 @@ public class SyncFileSocketTests
 		finally
 		{
 			Listener.Stop();
+			TOC.ForEach(Entry => File.Delete(Entry.FileName));
 		}
 	}
 
