@@ -96,8 +96,11 @@ public class SyncFileSocketTests
 					}
 				}
 			})).ToArray();
-			SyncFileSocket.SyncFiles(TOC, Connections);
+			Assert.True(SyncFileSocket.SyncFiles(TOC, Connections));
 			Task.WaitAll(Readers);
+
+			// A file that can't be read fails the sync
+			Assert.False(SyncFileSocket.SyncFiles(new List<TOCInfo> { new TOCInfo(TOC[0].FileName + ".missing", "0", DateTime.UtcNow, 0, 0, 0, true, true) }, Connections));
 		}
 		finally
 		{

@@ -22,6 +22,7 @@ public class TocTests
         <FileSet Path=""%GAME%\Cooked%PLATFORM%\*.%EXT%"" bIsRecursive=""true"">
           <FileFilters>
             <FileFilter Name=""*_%NOTLANGUAGE%.upk"" />
+            <FileFilter Name=""Temp*"" />
             <FileFilter Name=""%NOTGAME%"" bIsForFilename=""false"" bIsForDirectory=""true"" />
           </FileFilters>
         </FileSet>
@@ -48,6 +49,8 @@ public class TocTests
 		Game.Write(@"FooGame\CookedPC\b_INT.upk", "bbb");
 		Game.Write(@"FooGame\CookedPC\b_DEU.upk", "ddd");
 		Game.Write(@"FooGame\CookedPC\Maps\m.upk", "m");
+		Game.Write(@"FooGame\CookedPC\Temp.upk", "t");
+		Game.Write(@"FooGame\CookedPC\Maps\MapTemp.upk", "mt");
 		Game.Write(@"FooGame\CookedPC\BarGame\c.upk", "c");
 		Game.Write(@"FooGame\Logs\log.txt", "log");
 		Game.Write(@"FooGame\CookedPS3\e.upk", "e");
@@ -77,6 +80,7 @@ public class TocTests
 			Assert.Equal(new[]
 			{
 				@"1 0 0 ..\FooGame\CookedPC\Maps\m.upk " + MD5Of("m"),
+				@"2 0 0 ..\FooGame\CookedPC\Maps\MapTemp.upk " + MD5Of("mt"),
 				@"3 0 0 ..\FooGame\CookedPC\b_INT.upk " + MD5Of("bbb"),
 				@"4 0 0 ..\FooGame\CookedPC\a.upk " + MD5Of("aaaa"),
 			}, Lines.Take(Lines.Length - 1).OrderBy(Line => Line, StringComparer.Ordinal));

@@ -120,8 +120,8 @@ namespace ConsoleInterface
 					{
 						((IDisposable)Serializer).Dispose();
 					}
-					// Runs only after a successful deserialize. If Deserialize throws, the reader
-					// is left undisposed.
+					// Runs only after a successful deserialize. If Deserialize throws, the catch
+					// disposes the reader.
 					if (Reader != null)
 					{
 						((IDisposable)Reader).Dispose();
@@ -130,6 +130,10 @@ namespace ConsoleInterface
 				catch (Exception CaughtEx)
 				{
 					ErrorObj = CaughtEx.ToString();
+					if (Reader != null)
+					{
+						((IDisposable)Reader).Dispose();
+					}
 					Console.WriteLine(ErrorObj);
 					System.Diagnostics.Debug.WriteLine(ErrorObj);
 					// Substitutes empty settings so callers and Platform instances never get a

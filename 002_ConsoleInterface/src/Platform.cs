@@ -1455,8 +1455,7 @@ namespace ConsoleInterface
 					bool Done = false;
 					Retries = 0;
 
-					// This loop retries without sleeping, so a missing file is checked up to 10
-					// times in quick succession, although the log says "60 seconds apart".
+					// A missing file is checked up to 10 times, 60 seconds apart.
 					while( Done == false && Retries < MaxRetries )
 					{
 						if( DestFile.Exists )
@@ -1496,6 +1495,8 @@ namespace ConsoleInterface
 								Color ColorOrange = Color.Orange;
 								BuildSettings.WriteLine(ColorOrange, "=> NETWORK READ ERROR\r\n");
 							}
+							System.Threading.Thread.Sleep(60000);
+							DestFile.Refresh();
 						}
 					}
 
@@ -1603,8 +1604,11 @@ namespace ConsoleInterface
 			// Loop through both strings, testing them all
 			for (CurrentChar = 0; CurrentChar < FileNameLength && CurrentPartIndex < CheckLength; ++CurrentChar)
 			{
-				// If we match, skip onto the next character.
-				if (Char.ToLowerInvariant(FileName[CurrentChar]) == Char.ToLowerInvariant(Starter[CurrentPartIndex][0]) &&
+				// If we match, skip onto the next character. A part before the first asterisk matches
+				// only at the start of the name, and a part after the last one only at its end.
+				if ((CurrentPartIndex > 0 || CurrentChar == 0) &&
+					(HadLast || CurrentPartIndex < CheckLength - 1 || CurrentChar == FileNameLength - Starter[CurrentPartIndex].Length) &&
+					Char.ToLowerInvariant(FileName[CurrentChar]) == Char.ToLowerInvariant(Starter[CurrentPartIndex][0]) &&
 					FileName.IndexOf(Starter[CurrentPartIndex], CurrentChar, StringComparison.OrdinalIgnoreCase) == CurrentChar)
 				{
 					CurrentChar += Starter[CurrentPartIndex].Length - 1;

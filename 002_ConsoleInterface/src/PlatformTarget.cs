@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 using System.IO;
 using System.Drawing;
 using System.Net;
+using System.Net.Sockets;
 
 namespace ConsoleInterface
 {
@@ -197,11 +198,11 @@ namespace ConsoleInterface
                     Columns = Trimmed.Split(Delimitors, StringSplitOptions.RemoveEmptyEntries);
                     if (Columns.Length >= 2)
                     {                        
-                        if (IPAddress.TryParse(Columns[0], out Addr))
+                        if (IPAddress.TryParse(Columns[0], out Addr) && Addr.AddressFamily == AddressFamily.InterNetwork)
                         {
-                            // The key is the first four address bytes read as a uint in machine
+                            // The key is the four IPv4 address bytes read as a uint in machine
                             // byte order. ResolveIPFromHostFile builds its key the same way, so
-                            // the two must stay in step.
+                            // the two must stay in step. IPv6 entries are left out.
                             mHosts[BitConverter.ToUInt32(Addr.GetAddressBytes(), 0)] = Columns[1];
                         }
                     }
@@ -220,8 +221,8 @@ namespace ConsoleInterface
             uint IPAddrUint32 = 0;
             string Test = null;
             IPAddress Addr = null;
-            // Input that does not parse, or has no hosts entry, is returned unchanged.
-            if (IPAddress.TryParse(IpAddr, out Addr))
+            // Input that does not parse as IPv4, or has no hosts entry, is returned unchanged.
+            if (IPAddress.TryParse(IpAddr, out Addr) && Addr.AddressFamily == AddressFamily.InterNetwork)
             {
                 IPAddrUint32 = BitConverter.ToUInt32(Addr.GetAddressBytes(), 0);
                 if (mHosts.TryGetValue(IPAddrUint32, out Test))

@@ -177,8 +177,8 @@ namespace ConsoleInterface
 
 		/// <summary>
 		/// The caller must have called AddRef on Bytes before this call, because OnSend releases
-		/// one reference. When not connected, no send is queued and that reference is never
-		/// released.
+		/// one reference. When not connected, no send is queued and it returns false, and the
+		/// caller releases that reference.
 		/// </summary>
 		public bool SendBytesAsync(Buffer Bytes, int NumBytes)
 		{
@@ -191,7 +191,16 @@ namespace ConsoleInterface
 			{
 				mSendIdle.WaitOne();
 				mSendIdle.Reset();
-				mSocket.BeginSend(Bytes.Array, Bytes.Offset, NumBytes, 0, new AsyncCallback(OnSend), Bytes);
+				try
+				{
+					mSocket.BeginSend(Bytes.Array, Bytes.Offset, NumBytes, 0, new AsyncCallback(OnSend), Bytes);
+				}
+				catch (Exception)
+				{
+					// No OnSend will run, so later sends on this connection must not wait for it
+					mSendIdle.Set();
+					throw;
+				}
 				bRetVal = true;
 			}
 			return bRetVal;
@@ -322,7 +331,10 @@ namespace ConsoleInterface
 		/// <param name="Connections">
 		/// The targets that we are syncing with
 		/// </param>
-		public unsafe static void SyncFiles(List<TOCInfo> TOC, SyncFileSocket[] Connections)
+		/// <returns>
+		/// False if a file could not be read in full or a send to any target failed
+		/// </returns>
+		public unsafe static bool SyncFiles(List<TOCInfo> TOC, SyncFileSocket[] Connections)
 		{
 			int NumBytesLeft;
 			int NumBytesRead;
@@ -335,10 +347,11 @@ namespace ConsoleInterface
 			SyncFileSocket[] ConnectionsCopy = null;
 			SyncFileSocket TargetCon = null;
 			SyncFileSocket TargetCon2 = null;
+			bool bRetVal = true;
 			// Don't do anything pointless
 			if (Connections.Length == 0)
 			{
-				return;
+				return bRetVal;
 			}
 			// Must run before any CalcCRC call, because the table is otherwise null.
 			InitializeCRCTable();
@@ -348,8 +361,8 @@ namespace ConsoleInterface
 				try
 				{
 					ReadStream = new FileStream(TOCEntry.FileName, FileMode.Open, FileAccess.Read);
-					// The cast truncates files of 2 GiB or more.
-					NumBytesLeft = (int)ReadStream.Length;
+					// The length is sent as 32 bits, so a file of 2 GiB or more fails here.
+					NumBytesLeft = checked((int)ReadStream.Length);
 					// The CRC starts at 0 for each file, so every file's checksum is independent.
 					UInt32 CRC = 0;
 					ConnectionsCopy = Connections;
@@ -357,12 +370,13 @@ namespace ConsoleInterface
 					foreach (SyncFileSocket _Connection_loopVar in ConnectionsCopy)
 					{
 						Connection = _Connection_loopVar;
-						Connection.SendString("FILE");
-						Connection.SendString(TOCEntry.FileName);
-						Connection.SendInt32(NumBytesLeft);
+						if (Connection.SendString("FILE") == false || Connection.SendString(TOCEntry.FileName) == false || Connection.SendInt32(NumBytesLeft) == false)
+						{
+							bRetVal = false;
+						}
 					}
-					// If the file shrinks while being read, EOF stops the loop and fewer bytes are
-					// sent than announced.
+					// If the file shrinks while being read, EOF stops the loop, fewer bytes are sent
+					// than announced and the sync fails.
 					while (NumBytesLeft > 0)
 					{
 						// A fresh pooled buffer is taken for each chunk, because earlier buffers
@@ -372,6 +386,8 @@ namespace ConsoleInterface
 						// Stop reading on EOF
 						if (NumBytesRead == 0)
 						{
+							mBufferPoolMgr.ReturnBuffer(WorkBuffer);
+							bRetVal = false;
 							break;
 						}
 						NumBytesLeft -= NumBytesRead;
@@ -385,7 +401,15 @@ namespace ConsoleInterface
 						foreach (SyncFileSocket _Connection_loopVar2 in Connections)
 						{
 							TargetCon = _Connection_loopVar2;
-							TargetCon.SendBytesAsync(WorkBuffer, NumBytesRead);
+							// A connection that queues no send gives its reference back here
+							if (TargetCon.SendBytesAsync(WorkBuffer, NumBytesRead) == false)
+							{
+								bRetVal = false;
+								if (WorkBuffer.Release() == 0)
+								{
+									mBufferPoolMgr.ReturnBuffer(WorkBuffer);
+								}
+							}
 						}
 					}
 					ConnectionsCopy = Connections;
@@ -394,11 +418,16 @@ namespace ConsoleInterface
 						TargetCon2 = _Connection_loopVar3;
 						// The blocking send waits for the connection's async chunks, so the CRC
 						// follows the data.
-						TargetCon2.SendUInt32(CRC);
+						if (TargetCon2.SendUInt32(CRC) == false)
+						{
+							bRetVal = false;
+						}
 					}
 				}
 				catch (Exception)
 				{
+					// The file is skipped, and the sync is reported as failed
+					bRetVal = false;
 				}
 				finally
 				{
@@ -409,6 +438,7 @@ namespace ConsoleInterface
 					}
 				}
 			}
+			return bRetVal;
 		}
 	}
 }
