@@ -177,14 +177,18 @@ namespace ConsoleInterface
 
 		/// <summary>
 		/// The caller must have called AddRef on Bytes before this call, because OnSend releases
-		/// one reference. When not connected, no send is queued and it returns false, and the
-		/// caller releases that reference.
+		/// one reference. When not connected, no send is queued, that reference is released here
+		/// and it returns false.
 		/// </summary>
 		public bool SendBytesAsync(Buffer Bytes, int NumBytes)
 		{
 			bool bRetVal;
 			if ((mSocket == null) || (mSocket.Connected == false))
 			{
+				if (Bytes.Release() == 0)
+				{
+					mBufferPoolMgr.ReturnBuffer(Bytes);
+				}
 				bRetVal = false;
 			}
 			else
@@ -401,14 +405,9 @@ namespace ConsoleInterface
 						foreach (SyncFileSocket _Connection_loopVar2 in Connections)
 						{
 							TargetCon = _Connection_loopVar2;
-							// A connection that queues no send gives its reference back here
 							if (TargetCon.SendBytesAsync(WorkBuffer, NumBytesRead) == false)
 							{
 								bRetVal = false;
-								if (WorkBuffer.Release() == 0)
-								{
-									mBufferPoolMgr.ReturnBuffer(WorkBuffer);
-								}
 							}
 						}
 					}
