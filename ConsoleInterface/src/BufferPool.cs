@@ -28,36 +28,36 @@ namespace ConsoleInterface
         //  after the buffer is done being asynchronously read or sent. After TryGetBuffer returns false the caller needs
         //  to get a buffer from another pool.
         [return: MarshalAs(UnmanagedType.U1)]
-        public bool TryGetBuffer(ref Buffer OutPool)
+        public bool TryGetBuffer(ref Buffer OutBuffer)
         {
             bool Result = false;
-            OutPool = null;
+            OutBuffer = null;
             // Pop and ReturnBuffer's Push run on different threads, so both take the same lock.
             lock (mBufferPool)
             {
                 if (mBufferPool.Count > 0)
                 {
-                    OutPool = mBufferPool.Pop();
+                    OutBuffer = mBufferPool.Pop();
                     Result = true;
                 }
             }
             return Result;
         }
 
-        public void ReturnBuffer(Buffer Pool)
+        public void ReturnBuffer(Buffer Buf)
         {
             // A buffer is accepted only if it was carved from this pool's array. Anything else
             // throws.
-            if (Pool.Array == mBuffer)
+            if (Buf.Array == mBuffer)
             {
                 lock (mBufferPool)
                 {
-                    mBufferPool.Push(Pool);
+                    mBufferPool.Push(Buf);
                 }
             }
             else
             {
-                throw new ArgumentException("Pool");
+                throw new ArgumentException("Buf");
             }
         }
 

@@ -28,16 +28,16 @@ namespace ConsoleInterface
             // The flag is set only once construction has fully succeeded. If InitializeComponent
             // or the icon load throws, the finally block disposes the half-built form, and the
             // exception still propagates.
-            bool ReleaseOnFail = false;
+            bool Constructed = false;
             try
             {
                 InitializeComponent();
                 mIcon.Image = SystemIcons.Exclamation.ToBitmap();
-                ReleaseOnFail = true;
+                Constructed = true;
             }
             finally
             {
-                if(!ReleaseOnFail)
+                if(!Constructed)
                 {
                     Dispose(true);
                 }

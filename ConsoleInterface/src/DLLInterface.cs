@@ -254,7 +254,7 @@ namespace ConsoleInterface
 		{
 			// This flag is set to true after successful setup, so the finally block calls Dispose
 			// whenever it is false.
-			bool ExceptionThrown = false;
+			bool Constructed = false;
 			try
 			{
 				InitializeComponent();
@@ -262,11 +262,11 @@ namespace ConsoleInterface
 				// Please be patient".
 				Text = string.Format("{0}: {1}", Path.GetFileNameWithoutExtension(Assembly.GetEntryAssembly().Location), Text);
 				mAliveEvent = LifetimeEvent;
-				ExceptionThrown = true;
+				Constructed = true;
 			}
 			finally
 			{
-				if (!ExceptionThrown)
+				if (!Constructed)
 				{
 					Dispose(true);
 				}

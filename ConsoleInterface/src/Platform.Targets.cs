@@ -30,7 +30,7 @@ namespace ConsoleInterface
 		/// <summary>
 		/// Ends the platform: its targets are dropped along with its function table.
 		/// </summary>
-		private unsafe void td()
+		private unsafe void Teardown()
 		{
 			mTargets.Clear();
 			mConsoleSupport = null;

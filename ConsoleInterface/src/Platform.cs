@@ -318,14 +318,14 @@ namespace ConsoleInterface
 
 			// tagged skipping games
 			List<String> NotGames = new List<String>();
-			foreach ( Tag G2 in mSharedSettings.KnownGames )
+			foreach ( Tag Game in mSharedSettings.KnownGames )
 			{
 				// Games are matched as Name + "Game". Example: a known game "Foo" counts as the
 				// current one when GameName is "FooGame"; every other game goes into NotGames
 				// without the suffix.
-				if ( String.Compare( G2.Name + "Game", BuildSettings.GameName, StringComparison.OrdinalIgnoreCase ) != 0 )
+				if ( String.Compare( Game.Name + "Game", BuildSettings.GameName, StringComparison.OrdinalIgnoreCase ) != 0 )
 				{
-					NotGames.Add(G2.Name);
+					NotGames.Add(Game.Name);
 				}
 			}
 
@@ -562,24 +562,24 @@ namespace ConsoleInterface
 						// list. A filter marked for file names goes only into pass 0, one marked
 						// for directories only into pass 1, and one with neither flag goes into
 						// both.
-						for (int BitField = 0; BitField < 2; ++BitField)
+						for (int Pass = 0; Pass < 2; ++Pass)
 						{
-							if ((Filter.bIsForFilename == true && BitField != 0) ||
-								(Filter.bIsForDirectory == true && BitField != 1))
+							if ((Filter.bIsForFilename == true && Pass != 0) ||
+								(Filter.bIsForDirectory == true && Pass != 1))
 							{
 								continue;
 							}
 
-							List<String> Filters2 = null;
+							List<String> FilterList = null;
 
 							// Grab the correct filter list
-							if (BitField == 0)
+							if (Pass == 0)
 							{
 								if (SkipList == null)
 								{
 									SkipList = new List<String>();
 								}
-								Filters2 = SkipList;
+								FilterList = SkipList;
 							}
 							else
 							{
@@ -587,7 +587,7 @@ namespace ConsoleInterface
 								{
 									SkipDirectoryList = new List<String>();
 								}
-								Filters2 = SkipDirectoryList;
+								FilterList = SkipDirectoryList;
 							}
 
 							int ExpansionIndex = 0;
@@ -623,7 +623,7 @@ namespace ConsoleInterface
 
 							if (bSawExpansion == false)
 							{
-								Filters2.Add(Filter.Name);
+								FilterList.Add(Filter.Name);
 							}
 							else
 							{
@@ -633,7 +633,7 @@ namespace ConsoleInterface
 										{
 											// Game filter
 											String GameFilter = Filter.Name.Replace("%GAME%", "{0}");
-											Filters2.Add(String.Format(GameFilter, BuildSettings.GameName));
+											FilterList.Add(String.Format(GameFilter, BuildSettings.GameName));
 										}
 										break;
 
@@ -643,7 +643,7 @@ namespace ConsoleInterface
 											String GameFilter = Filter.Name.Replace("%NOTGAME%", "{0}Game");
 											foreach (String TempGame in NotGames)
 											{
-												Filters2.Add(String.Format(GameFilter, TempGame));
+												FilterList.Add(String.Format(GameFilter, TempGame));
 											}
 										}
 										break;
@@ -654,7 +654,7 @@ namespace ConsoleInterface
 											String GameFilter = Filter.Name.Replace("%NOTROOTGAME%", "{0}");
 											foreach (String TempGame in NotGames)
 											{
-												Filters2.Add(String.Format(GameFilter, TempGame));
+												FilterList.Add(String.Format(GameFilter, TempGame));
 											}
 										}
 										break;
@@ -663,7 +663,7 @@ namespace ConsoleInterface
 										{
 											// Language
 											String LanguageFilter = Filter.Name.Replace("%LANGUAGE%", "{0}");
-											Filters2.Add(String.Format(LanguageFilter, Language));
+											FilterList.Add(String.Format(LanguageFilter, Language));
 										}
 										break;
 
@@ -671,9 +671,9 @@ namespace ConsoleInterface
 										{
 											// Not Language
 											String LanguageFilter = Filter.Name.Replace("%NOTLANGUAGE%", "{0}");
-											foreach (String TempPlatform in NotLanguages)
+											foreach (String TempLanguage in NotLanguages)
 											{
-												Filters2.Add(String.Format(LanguageFilter, TempPlatform));
+												FilterList.Add(String.Format(LanguageFilter, TempLanguage));
 											}
 										}
 										break;
@@ -682,7 +682,7 @@ namespace ConsoleInterface
 										{
 											// Platform filter
 											String PlatformFilter = Filter.Name.Replace("%PLATFORM%", "{0}");
-											Filters2.Add(String.Format(PlatformFilter, mType.ToString()));
+											FilterList.Add(String.Format(PlatformFilter, mType.ToString()));
 										}
 										break;
 
@@ -692,7 +692,7 @@ namespace ConsoleInterface
 											String PlatformFilter = Filter.Name.Replace("%NOTPLATFORM%", "{0}");
 											foreach (String TempPlatform in NotPlatforms)
 											{
-												Filters2.Add(String.Format(PlatformFilter, TempPlatform));
+												FilterList.Add(String.Format(PlatformFilter, TempPlatform));
 											}
 										}
 										break;
@@ -1061,9 +1061,9 @@ namespace ConsoleInterface
 
 			TargetPaths.Clear( );
 
-			foreach (String Path2 in BuildSettings.DestinationPaths)
+			foreach (String DestinationPath in BuildSettings.DestinationPaths)
 			{
-				Path = Path2;
+				Path = DestinationPath;
 				DirInfo = new DirectoryInfo( Path );
 				if( !DirInfo.Exists )
 				{
@@ -1100,7 +1100,7 @@ namespace ConsoleInterface
 				if( DirInfo.Exists || Ret == true )
 				{
 					// Dos paths must end with a \ in order to be saved to the TargetsToSync list.
-					Path = Path2;
+					Path = DestinationPath;
 					if( !Path.EndsWith( @"\" ) )
 					{
 						Path += @"\";
@@ -1572,7 +1572,7 @@ namespace ConsoleInterface
 			char[] Delimiter = null;
 
 			// The split array for the splitting on the asterisk.
-			String[] Starter = null;
+			String[] Parts = null;
 
 			// Indexes to loop with
 			int CurrentChar = 0;
@@ -1589,17 +1589,17 @@ namespace ConsoleInterface
 			Delimiter = new char[1] { '*' };
 
 			// Okay, split up the string based on the asterisks.
-			Starter = Filter.Split( Delimiter, StringSplitOptions.None );
+			Parts = Filter.Split( Delimiter, StringSplitOptions.None );
 
-			bool HadFirst = ( Starter[ 0 ].Length == 0 );
-			bool HadLast = ( Starter[ Starter.Length - 1 ].Length == 0 );
+			bool StartsWithStar = ( Parts[ 0 ].Length == 0 );
+			bool EndsWithStar = ( Parts[ Parts.Length - 1 ].Length == 0 );
 
 			// How long the file name is.
 			int FileNameLength = FileName.Length;
 
-			var RealLength = (Starter[ Starter.Length - 1 ].Length == 0) ? Starter.Length - 1 : Starter.Length;
+			var RealLength = (Parts[ Parts.Length - 1 ].Length == 0) ? Parts.Length - 1 : Parts.Length;
 			int CheckLength = RealLength;
-            CurrentPartIndex = (HadFirst == true) ? 1 : 0;
+            CurrentPartIndex = (StartsWithStar == true) ? 1 : 0;
 
 			// Loop through both strings, testing them all
 			for (CurrentChar = 0; CurrentChar < FileNameLength && CurrentPartIndex < CheckLength; ++CurrentChar)
@@ -1607,11 +1607,11 @@ namespace ConsoleInterface
 				// If we match, skip onto the next character. A part before the first asterisk matches
 				// only at the start of the name, and a part after the last one only at its end.
 				if ((CurrentPartIndex > 0 || CurrentChar == 0) &&
-					(HadLast || CurrentPartIndex < CheckLength - 1 || CurrentChar == FileNameLength - Starter[CurrentPartIndex].Length) &&
-					Char.ToLowerInvariant(FileName[CurrentChar]) == Char.ToLowerInvariant(Starter[CurrentPartIndex][0]) &&
-					FileName.IndexOf(Starter[CurrentPartIndex], CurrentChar, StringComparison.OrdinalIgnoreCase) == CurrentChar)
+					(EndsWithStar || CurrentPartIndex < CheckLength - 1 || CurrentChar == FileNameLength - Parts[CurrentPartIndex].Length) &&
+					Char.ToLowerInvariant(FileName[CurrentChar]) == Char.ToLowerInvariant(Parts[CurrentPartIndex][0]) &&
+					FileName.IndexOf(Parts[CurrentPartIndex], CurrentChar, StringComparison.OrdinalIgnoreCase) == CurrentChar)
 				{
-					CurrentChar += Starter[CurrentPartIndex].Length - 1;
+					CurrentChar += Parts[CurrentPartIndex].Length - 1;
 
 					// Next index.
 					++CurrentPartIndex;
@@ -1621,7 +1621,7 @@ namespace ConsoleInterface
 			// If we ran out, make sure we did BEFORE too, and that we read until the end...
 			// CurrentPartIndex is just past the check length because no checks happen when we're at the same index... so 1 past
 			if ((CurrentPartIndex == CheckLength) &&
-				(HadLast || CurrentChar == FileNameLength))
+				(EndsWithStar || CurrentChar == FileNameLength))
 			{
 				return true;
 			}
@@ -1662,7 +1662,7 @@ namespace ConsoleInterface
 		/// </summary>
 		private void DisposeManaged()
 		{
-			td();
+			Teardown();
 	
 			// Tell the GC that the Finalize process no longer needs to be run for this object
 			GC.SuppressFinalize(this);
@@ -1892,14 +1892,14 @@ namespace ConsoleInterface
 		/// <param name="Disposing">See above</param>
 		protected virtual void Dispose( [ MarshalAs( UnmanagedType.U1 ) ] bool Disposing )
 		{
-			// Both branches call td(); the managed branch also suppresses finalization.
+			// Both branches call Teardown(); the managed branch also suppresses finalization.
 			if( Disposing == true )
 			{
 				DisposeManaged();
 			}
 			else
 			{
-				td();
+				Teardown();
 			}
 		}
 		#endregion

@@ -342,15 +342,8 @@ namespace ConsoleInterface
 		{
 			int NumBytesLeft;
 			int NumBytesRead;
-			SyncFileSocket Connection;
-			FileStream ReadStream;
-			TOCInfo TOCEntry = null;
-			ReadStream = null;
-			Connection = null;
+			FileStream ReadStream = null;
 			Buffer WorkBuffer = null;
-			SyncFileSocket[] ConnectionsCopy = null;
-			SyncFileSocket TargetCon = null;
-			SyncFileSocket TargetCon2 = null;
 			bool bRetVal = true;
 			// Don't do anything pointless
 			if (Connections.Length == 0)
@@ -359,9 +352,8 @@ namespace ConsoleInterface
 			}
 			// Must run before any CalcCRC call, because the table is otherwise null.
 			InitializeCRCTable();
-			foreach (TOCInfo _TOCEntry_loopVar in TOC)
+			foreach (TOCInfo TOCEntry in TOC)
 			{
-				TOCEntry = _TOCEntry_loopVar;
 				try
 				{
 					ReadStream = new FileStream(TOCEntry.FileName, FileMode.Open, FileAccess.Read);
@@ -369,11 +361,9 @@ namespace ConsoleInterface
 					NumBytesLeft = checked((int)ReadStream.Length);
 					// The CRC starts at 0 for each file, so every file's checksum is independent.
 					UInt32 CRC = 0;
-					ConnectionsCopy = Connections;
 					// Send the specified file information to the target
-					foreach (SyncFileSocket _Connection_loopVar in ConnectionsCopy)
+					foreach (SyncFileSocket Connection in Connections)
 					{
-						Connection = _Connection_loopVar;
 						if (Connection.SendString("FILE") == false || Connection.SendString(TOCEntry.FileName) == false || Connection.SendInt32(NumBytesLeft) == false)
 						{
 							bRetVal = false;
@@ -396,28 +386,25 @@ namespace ConsoleInterface
 						}
 						NumBytesLeft -= NumBytesRead;
 						CalcCRC(WorkBuffer, NumBytesRead, ref CRC);
-						foreach (SyncFileSocket _Connection_loopVar2 in Connections)
+						foreach (SyncFileSocket Connection in Connections)
 						{
 							// Update the number of references for this buffer by one
 							// this ensures that we don't try to release it too early
 							WorkBuffer.AddRef();
 						}
-						foreach (SyncFileSocket _Connection_loopVar2 in Connections)
+						foreach (SyncFileSocket Connection in Connections)
 						{
-							TargetCon = _Connection_loopVar2;
-							if (TargetCon.SendBytesAsync(WorkBuffer, NumBytesRead) == false)
+							if (Connection.SendBytesAsync(WorkBuffer, NumBytesRead) == false)
 							{
 								bRetVal = false;
 							}
 						}
 					}
-					ConnectionsCopy = Connections;
-					foreach (SyncFileSocket _Connection_loopVar3 in ConnectionsCopy)
+					foreach (SyncFileSocket Connection in Connections)
 					{
-						TargetCon2 = _Connection_loopVar3;
 						// The blocking send waits for the connection's async chunks, so the CRC
 						// follows the data.
-						if (TargetCon2.SendUInt32(CRC) == false)
+						if (Connection.SendUInt32(CRC) == false)
 						{
 							bRetVal = false;
 						}
