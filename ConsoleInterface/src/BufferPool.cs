@@ -65,8 +65,7 @@ namespace ConsoleInterface
         public bool OwnsBuffer(Buffer Buf)
         {
             // Ownership is decided by reference identity of the backing array.
-            int Result = (Buf.Array == mBuffer) ? 1 : 0;
-            return Result != 0;
+            return Buf.Array == mBuffer;
         }
     }
 }

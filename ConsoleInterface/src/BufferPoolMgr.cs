@@ -15,9 +15,7 @@ namespace ConsoleInterface
         public Buffer GetBuffer()
         {
             Buffer Ret = null;
-            BufferPool Pool = null;
             bool GotBuffer = false;
-            Ret = null;
             // The list lock is held for the whole search and any growth, so the pool list is never
             // changed while another caller is walking it.
             lock (mBufferPools)
@@ -34,7 +32,7 @@ namespace ConsoleInterface
                 if (!GotBuffer)
                 {
                     //  None of the shared pools could service this request, allocate a new pool
-                    Pool = new BufferPool();
+                    BufferPool Pool = new BufferPool();
                     mBufferPools.Add(Pool);
                     // A new pool starts with 1024 free buffers, so this call always succeeds.
                     Pool.TryGetBuffer(ref Ret);

@@ -20,13 +20,12 @@ namespace ConsoleInterface
 		/// </summary>
 		private static void EnumeratingPlatformsUIThread(object State)
 		{
-			ManualResetEvent alive = null;
-			alive = (ManualResetEvent)State;
-			if (alive != null)
+			ManualResetEvent Alive = (ManualResetEvent)State;
+			if (Alive != null)
 			{
 				// Runs a message loop on this thread until the form closes itself, after its timer
 				// sees the event set.
-				System.Windows.Forms.Application.Run(new EnumeratingPlatformsForm(alive));
+				System.Windows.Forms.Application.Run(new EnumeratingPlatformsForm(Alive));
 			}
 		}
 
@@ -44,8 +43,7 @@ namespace ConsoleInterface
 			// entries.
 			get
 			{
-				ICollection< Platform > RetVal = mPlatforms.Values;
-				return RetVal;
+				return mPlatforms.Values;
 			}
 		}
 
@@ -56,8 +54,7 @@ namespace ConsoleInterface
 		{
 			get
 			{
-				int RetVal = mPlatforms.Count;
-				return RetVal;
+				return mPlatforms.Count;
 			}
 		}
 
@@ -70,8 +67,7 @@ namespace ConsoleInterface
 		{
 			get
 			{
-				SharedSettings RetVal = mSharedSettings;
-				return RetVal;
+				return mSharedSettings;
 			}
 		}
 
@@ -86,8 +82,7 @@ namespace ConsoleInterface
 		/// </returns>
 		public static bool HasPlatform(PlatformType PlatformToCheck)
 		{
-			bool RetVal = mPlatforms.ContainsKey(PlatformToCheck);
-			return RetVal;
+			return mPlatforms.ContainsKey(PlatformToCheck);
 		}
 
 		/// <summary>
@@ -99,11 +94,7 @@ namespace ConsoleInterface
 		/// </returns>
 		public static bool LoadCookerSyncManifest()
 		{
-			string ErrorObj;
 			XmlReader Reader = null;
-			XmlSerializer Serializer = null;
-			ErrorObj = null;
-			bool RetVal;
 			// The manifest is read only once. Later calls return true without rereading the file,
 			// even when the first attempt failed.
 			if (mSharedSettings == null)
@@ -113,26 +104,21 @@ namespace ConsoleInterface
 					// Relative path, so the file is looked up in the process's current working
 					// directory.
 					Reader = XmlReader.Create("CookerSync.xml");
-					Serializer = new XmlSerializer(typeof(SharedSettings));
+					XmlSerializer Serializer = new XmlSerializer(typeof(SharedSettings));
 					mSharedSettings = (SharedSettings)Serializer.Deserialize(Reader);
-					// XmlSerializer does not implement IDisposable, so this branch does nothing.
-					if (Serializer is IDisposable)
-					{
-						((IDisposable)Serializer).Dispose();
-					}
 					// Runs only after a successful deserialize. If Deserialize throws, the catch
 					// disposes the reader.
 					if (Reader != null)
 					{
-						((IDisposable)Reader).Dispose();
+						Reader.Dispose();
 					}
 				}
 				catch (Exception CaughtEx)
 				{
-					ErrorObj = CaughtEx.ToString();
+					string ErrorObj = CaughtEx.ToString();
 					if (Reader != null)
 					{
-						((IDisposable)Reader).Dispose();
+						Reader.Dispose();
 					}
 					Console.WriteLine(ErrorObj);
 					System.Diagnostics.Debug.WriteLine(ErrorObj);
@@ -142,8 +128,7 @@ namespace ConsoleInterface
 					return false;
 				}
 			}
-			RetVal = true;
-			return RetVal;
+			return true;
 		}
 
 		/// <summary>
@@ -185,8 +170,7 @@ namespace ConsoleInterface
 					PlatformsToLoad &= (~CurrentType);
 				}
 			}
-			PlatformType RetVal = PlatformsToLoad;
-			return RetVal;
+			return PlatformsToLoad;
 		}
 
 		/// <summary>
@@ -224,8 +208,7 @@ namespace ConsoleInterface
 				Alive.Set();
 				UIThread.Join();
 			}
-			PlatformType RetVal = PlatformsToLoad;
-			return RetVal;
+			return PlatformsToLoad;
 		}
 
 		/// <summary>
@@ -233,8 +216,7 @@ namespace ConsoleInterface
 		/// </summary>
 		public static bool TryGetPlatform(PlatformType PlatformToGet, ref Platform OutPlatform)
 		{
-			bool RetVal = mPlatforms.TryGetValue(PlatformToGet, out OutPlatform);
-			return RetVal;
+			return mPlatforms.TryGetValue(PlatformToGet, out OutPlatform);
 		}
 	}
 
@@ -285,10 +267,7 @@ namespace ConsoleInterface
 				{
 					if (components != null)
 					{
-						if (components != null)
-						{
-							components.Dispose();
-						}
+						components.Dispose();
 					}
 				}
 				finally

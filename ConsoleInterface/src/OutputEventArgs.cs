@@ -15,8 +15,7 @@ namespace ConsoleInterface
 		{
 			get
 			{
-				string RetVal = mMessage;
-				return RetVal;
+				return mMessage;
 			}
 		}
 
@@ -24,8 +23,7 @@ namespace ConsoleInterface
 		{
 			get
 			{
-				Color RetVal = mTxtColor;
-				return RetVal;
+				return mTxtColor;
 			}
 		}
 

@@ -28,8 +28,7 @@ namespace ConsoleInterface
         public static unsafe implicit operator void*(TargetHandle Handle)
         {
             // The cast exposes the raw handle pointer. It can only be used in an unsafe context.
-            void* Ret = Handle.mHandle.ToPointer();
-            return Ret;
+            return Handle.mHandle.ToPointer();
         }
     }
 
@@ -100,10 +99,8 @@ namespace ConsoleInterface
 
         public void Sync(TOCSettings BuildSettings, TOCInfo Entry)
         {
-            string RemotePath = null;
-            string RemoteParent = null;
-            RemotePath = Path.Combine(BuildSettings.TargetBaseDirectory, Entry.FileName);
-            RemoteParent = Path.GetDirectoryName(RemotePath);
+            string RemotePath = Path.Combine(BuildSettings.TargetBaseDirectory, Entry.FileName);
+            string RemoteParent = Path.GetDirectoryName(RemotePath);
             // Successfully created parents are cached, so later files in the same folder skip the
             // remote calls. A failure is not cached, so it is tried again for the next file.
             if(!ExistingDirectories.ContainsKey(RemoteParent))
@@ -168,34 +165,24 @@ namespace ConsoleInterface
         /// </summary>
         private static void ParseHostsFile()
         {
-            string[] AllLines = null;
             string[] Columns = null;
-            string Trimmed = null;
-            char[] Delimitors = null;
             IPAddress Addr = null;
-            Exception E = null;
 
             // The flag is set before the file is read, so a missing or unreadable hosts file is
             // not retried for each new target.
             mHasParsedHosts = true;
             try
             {
-                AllLines = File.ReadAllLines(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.System), "drivers\\etc\\hosts"));
-                foreach (string Line in AllLines)
+                foreach (string Line in File.ReadAllLines(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.System), "drivers\\etc\\hosts")))
                 {
-                    Trimmed = Line;
-                    if(Trimmed.StartsWith("#") || Trimmed.Length == 0)
+                    if(Line.StartsWith("#") || Line.Length == 0)
                     {
                         continue;
                     }
 
-                    Delimitors = new char[2];
-                    Delimitors[0] = ' ';
-                    Delimitors[1] = '\t';
-                    
                     // Fields are split on spaces and tabs. Only the first name after the address
                     // is kept, and a later line for the same address overwrites an earlier one.
-                    Columns = Trimmed.Split(Delimitors, StringSplitOptions.RemoveEmptyEntries);
+                    Columns = Line.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
                     if (Columns.Length >= 2)
                     {                        
                         if (IPAddress.TryParse(Columns[0], out Addr) && Addr.AddressFamily == AddressFamily.InterNetwork)
@@ -208,30 +195,25 @@ namespace ConsoleInterface
                     }
                 }
             }
-            catch (Exception eE)
+            catch (Exception E)
             {
-                E = eE;
                 Debug.WriteLine(E.ToString());
             }
         }
 
         public static string ResolveIPFromHostFile(string IpAddr)
         {
-            string Ret = null;
-            uint IPAddrUint32 = 0;
-            string Test = null;
+            string HostName = null;
             IPAddress Addr = null;
             // Input that does not parse as IPv4, or has no hosts entry, is returned unchanged.
             if (IPAddress.TryParse(IpAddr, out Addr) && Addr.AddressFamily == AddressFamily.InterNetwork)
             {
-                IPAddrUint32 = BitConverter.ToUInt32(Addr.GetAddressBytes(), 0);
-                if (mHosts.TryGetValue(IPAddrUint32, out Test))
+                if (mHosts.TryGetValue(BitConverter.ToUInt32(Addr.GetAddressBytes(), 0), out HostName))
                 {
-                    IpAddr = Test;
+                    IpAddr = HostName;
                 }
             }
-            Ret = IpAddr;
-            return Ret;
+            return IpAddr;
         }
         #endregion
     }

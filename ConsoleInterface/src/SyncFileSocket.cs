@@ -43,13 +43,11 @@ namespace ConsoleInterface
 		/// </summary>
 		private void OnSend(IAsyncResult Result)
 		{
-			int NumBytes;
 			SocketError ErrorCode;
-			Buffer WorkBuffer = null;
-			WorkBuffer = (Buffer)Result.AsyncState;
+			Buffer WorkBuffer = (Buffer)Result.AsyncState;
 			// The error code is read but not acted on. The buffer is released whether or not the
 			// send succeeded.
-			NumBytes = mSocket.EndSend(Result, out ErrorCode);
+			mSocket.EndSend(Result, out ErrorCode);
 			// Send complete, return the buffer to our buffer pool if it is the last send
 			if (WorkBuffer.Release() == 0)
 			{
@@ -70,7 +68,7 @@ namespace ConsoleInterface
 		/// <param name="CRC">
 		/// Stored CRC value, becomes updated to current with the value of the current buffer
 		/// </param>
-		protected unsafe static void CalcCRC(Buffer Bytes, int NumBytes, ref uint CRC)
+		protected static void CalcCRC(Buffer Bytes, int NumBytes, ref uint CRC)
 		{
 			// MSB-first table-driven CRC-32. Chaining calls with the returned CRC gives the same
 			// result as a single call over the whole stream.
@@ -78,14 +76,14 @@ namespace ConsoleInterface
 
 			// The value is inverted in and out, so the caller starts with 0 and receives a
 			// finalized CRC after each chunk.
-			CRC = (uint)~CRC;
+			CRC = ~CRC;
 			for (Index = 0; Index < NumBytes; ++Index)
 			{
 				// The top byte of the running CRC, XORed with the next input byte, selects the
 				// table entry.
-				CRC = (uint)((CRC << 8) ^ mCRCTable[((int)(CRC >> 24)) ^ Bytes[Index]]);
+				CRC = (CRC << 8) ^ mCRCTable[(CRC >> 24) ^ Bytes[Index]];
 			}
-			CRC = (uint)~CRC;
+			CRC = ~CRC;
 		}
 
 		/// <summary>
@@ -122,7 +120,6 @@ namespace ConsoleInterface
 		/// </summary>
 		public bool Connect(string Host, TOCSettings BuildSettings)
 		{
-			Exception LastEx = null;
 			const int Port = 21408;
 			bool bRetVal = true;
 			if (Host == null)
@@ -137,10 +134,7 @@ namespace ConsoleInterface
 					{
 						mSocket.Close();
 					}
-					if (mSocket != null)
-					{
-						((IDisposable)mSocket).Dispose();
-					}
+					mSocket.Dispose();
 					mSocket = null;
 				}
 				// IPv4 only, so a host that resolves only to IPv6 will fail to connect.
@@ -149,8 +143,7 @@ namespace ConsoleInterface
 			}
 			catch (Exception CaughtEx)
 			{
-				LastEx = CaughtEx;
-				BuildSettings.WriteLine(Color.Red, LastEx.ToString());
+				BuildSettings.WriteLine(Color.Red, CaughtEx.ToString());
 				bRetVal = false;
 			}
 			return bRetVal;
@@ -214,14 +207,12 @@ namespace ConsoleInterface
 		{
 			// BitConverter uses the machine's byte order, which is little-endian on Windows, and
 			// the receiver must expect the same order.
-			bool bRetVal = SendBytes(BitConverter.GetBytes(Value));
-			return bRetVal;
+			return SendBytes(BitConverter.GetBytes(Value));
 		}
 
 		public bool SendUInt32(UInt32 Value)
 		{
-			bool bRetVal = SendBytes(BitConverter.GetBytes(Value));
-			return bRetVal;
+			return SendBytes(BitConverter.GetBytes(Value));
 		}
 
 		public bool SendString(string Value)
@@ -277,8 +268,7 @@ namespace ConsoleInterface
 
 		public bool ReceiveInt32(ref Int32 OutValue)
 		{
-			byte[] Bytes = null;
-			Bytes = new byte[4];
+			byte[] Bytes = new byte[4];
 			bool bRetVal = ReceiveBytes(Bytes, Bytes.Length);
 			if (bRetVal)
 			{
@@ -290,9 +280,8 @@ namespace ConsoleInterface
 		public bool ReceiveString(ref string OutValue)
 		{
 			byte[] Bytes = null;
-			bool bRetVal;
-			int NumBytesInString = new int();
-			bRetVal = false;
+			bool bRetVal = false;
+			int NumBytesInString = 0;
 			OutValue = string.Empty;
 			// A negative length is rejected, and OutValue stays empty.
 			if (ReceiveInt32(ref NumBytesInString) && NumBytesInString >= 0)
@@ -338,7 +327,7 @@ namespace ConsoleInterface
 		/// <returns>
 		/// False if a file could not be read in full or a send to any target failed
 		/// </returns>
-		public unsafe static bool SyncFiles(List<TOCInfo> TOC, SyncFileSocket[] Connections)
+		public static bool SyncFiles(List<TOCInfo> TOC, SyncFileSocket[] Connections)
 		{
 			int NumBytesLeft;
 			int NumBytesRead;

@@ -124,9 +124,7 @@ namespace ConsoleInterface
 		public TOCSettings(OutputHandlerDelegate OutputHandler)
 		{
 			string CurDirectory;
-			char[] TrimChars;
 			int LastSlashIdx;
-			Exception CaughtEx = null;
 			mOutputHandler = OutputHandler;
 			Languages = null;
 			GameName = "ExampleGame";
@@ -156,8 +154,7 @@ namespace ConsoleInterface
 				CurDirectory = Path.GetFullPath(@"..");
 				// The trim removes any trailing separator so LastIndexOf finds the last real
 				// directory boundary.
-				TrimChars = new char[] { '\\' };
-				CurDirectory = CurDirectory.TrimEnd(TrimChars);
+				CurDirectory = CurDirectory.TrimEnd('\\');
 				LastSlashIdx = CurDirectory.LastIndexOf('\\');
 				if (LastSlashIdx != -1)
 				{
@@ -173,8 +170,7 @@ namespace ConsoleInterface
 			{
 				// Failures are only traced to the debug output, and the fallback name set above is
 				// kept.
-				CaughtEx = SpecException;
-				System.Diagnostics.Debug.WriteLine(CaughtEx.ToString());
+				System.Diagnostics.Debug.WriteLine(SpecException.ToString());
 			}
 		}
 
