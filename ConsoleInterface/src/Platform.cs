@@ -78,8 +78,7 @@ namespace ConsoleInterface
 			{
 				get
 				{
-					IntPtr Ret = mHandle;	// return our internal window handle
-					return Ret;
+					return mHandle;	// return our internal window handle
 				}
 			}
 
@@ -97,14 +96,9 @@ namespace ConsoleInterface
 		{
 			get
 			{
-				PlatformTarget[] Ret = null;
-
-				Dictionary<String, PlatformTarget>.ValueCollection V = null;
-
 				// Copy out the Platform target values into an array
-				V = mTargets.Values;
-				Ret = new PlatformTarget[V.Count];
-				V.CopyTo( Ret, 0 ); // Copy the values into the array at index 0
+				PlatformTarget[] Ret = new PlatformTarget[mTargets.Count];
+				mTargets.Values.CopyTo( Ret, 0 ); // Copy the values into the array at index 0
 
 				return Ret;
 			}
@@ -117,8 +111,7 @@ namespace ConsoleInterface
 		{
 			get
 			{
-				String Ret = mType.ToString();
-				return Ret;
+				return mType.ToString();
 			}
 		}
 
@@ -129,8 +122,7 @@ namespace ConsoleInterface
 		{
 			get
 			{
-				PlatformType Ret = mType;
-				return Ret;
+				return mType;
 			}
 		}
 
@@ -147,8 +139,6 @@ namespace ConsoleInterface
 				{
 					throw new System.InvalidOperationException( "Invalid platform!" );
 				}
-
-				Ret = null;
 
 				foreach( PlatformTarget T in mTargets.Values )
 				{
@@ -171,8 +161,7 @@ namespace ConsoleInterface
 		{
 			get
 			{
-				int Ret = mTargetEnumerationCount;
-				return Ret;
+				return mTargetEnumerationCount;
 			}
 		}
 		#endregion
@@ -190,8 +179,7 @@ namespace ConsoleInterface
 					throw new System.InvalidOperationException( "Invalid platform!" );
 				}
 
-				FConsoleSupport* Ret = mConsoleSupport;
-				return Ret;
+				return mConsoleSupport;
 			}
 		}
 		#endregion
@@ -231,8 +219,7 @@ namespace ConsoleInterface
 		/// <param name="Pattern"></param>
 		private void GetPathAndPattern( String FullName, ref String Path, ref String Pattern )
 		{
-			char[] PathSeparators = null;
-			PathSeparators = new char[2] { '/', '\\' };
+			char[] PathSeparators = new char[2] { '/', '\\' };
 
 			// Find the last slash, as the filename comes afterwards.
 			int LastSlashLocation = FullName.LastIndexOfAny( PathSeparators );
@@ -264,8 +251,6 @@ namespace ConsoleInterface
 		/// <returns>The table of contents that it generates.</returns>
 		private List<TOCInfo> TocBuild( String TOCName, TOCSettings BuildSettings, Tag[] SyncTags, String Language )
 		{
-			String TOCPlatform = null;
-			List<TOCInfo> Ret = null;
 
 			// Output
 			{
@@ -281,9 +266,9 @@ namespace ConsoleInterface
 			}
 
 			// Start the TOC
-			Ret = new List<TOCInfo>();
+			List<TOCInfo> Ret = new List<TOCInfo>();
 
-			TOCPlatform = mType.ToString();
+			String TOCPlatform = mType.ToString();
 
 			int StartTime = System.Environment.TickCount;
 
@@ -405,8 +390,7 @@ namespace ConsoleInterface
 				// files costs O(n^2) comparisons.
 				if(string.Compare( DupCheck.FileName, ConsolePath, true) == 0 )
 				{
-					Color ColorDuplicate = Color.Orange;
-					BuildSettings.WriteLine(ColorDuplicate, "WARNING: Attempted to add duplicate file to TOC '" + ConsolePath + "'");
+					BuildSettings.WriteLine(Color.Orange, "WARNING: Attempted to add duplicate file to TOC '" + ConsolePath + "'");
 					return;
 				}
 			}
@@ -543,20 +527,15 @@ namespace ConsoleInterface
 				FileInfo[] FilesToAdd = SourceDir.GetFiles( SourcePattern, SearchType );
 
 				// Build out a list of skip filters.
-				List<String> SkipList = null;
-				List<String> SkipDirectoryList = null;
-				FileFilter[] Filters = null;
-
 				// Non directory filters
-				SkipList = null;
+				List<String> SkipList = null;
 
 				// directory filters
-				SkipDirectoryList = null;
+				List<String> SkipDirectoryList = null;
 
 				if (CurSet.FileFilters != null)
 				{
-					Filters = CurSet.FileFilters;
-					foreach (FileFilter Filter in Filters)
+					foreach (FileFilter Filter in CurSet.FileFilters)
 					{
 						// Pass 0 builds the file-name skip list and pass 1 the directory skip
 						// list. A filter marked for file names goes only into pass 0, one marked
@@ -738,15 +717,13 @@ namespace ConsoleInterface
 
 						if( BuildSettings.VerboseOutput )
 						{
-							Color ColorGreen = Color.Green;
-							BuildSettings.WriteLine(ColorGreen, "    Added:     " + OneFile.ToString());
+							BuildSettings.WriteLine(Color.Green, "    Added:     " + OneFile.ToString());
 						}
 
 					}
 					else if( BuildSettings.VerboseOutput )
 					{
-						Color ColorRed = Color.Red;
-						BuildSettings.WriteLine(ColorRed, "    Filtered: " + OneFile.ToString());
+						BuildSettings.WriteLine(Color.Red, "    Filtered: " + OneFile.ToString());
 					}
 				}
 			}
@@ -765,8 +742,6 @@ namespace ConsoleInterface
 		/// <param name="BuildSettings">The build settings for processing.</param>
 		private void FixString( ref String Str, TOCSettings BuildSettings, String Language )
 		{
-			String Var = null;
-
 			if (Str != null)
 			{
 				// Go through and replace all the variables with a little help of a dictionary
@@ -779,7 +754,7 @@ namespace ConsoleInterface
 				{
 					foreach (KeyValuePair<String, String> TheVar in BuildSettings.GenericVars)
 					{
-						Var = String.Format("%{0}%", TheVar.Key.ToUpper());
+						String Var = String.Format("%{0}%", TheVar.Key.ToUpper());
 						Str = Str.Replace(Var, TheVar.Value);
 					}
 				}
@@ -830,9 +805,7 @@ namespace ConsoleInterface
 		/// <returns>A list of the table of contents data.</returns>
 		private List<TOCInfo> TocRead(String TOCPath)
 		{
-			List<TOCInfo> Ret = null;
-
-			Ret = new List<TOCInfo>();
+			List<TOCInfo> Ret = new List<TOCInfo>();
 			try
 			{
 				String[] Txt = File.ReadAllLines(TOCPath);
@@ -840,8 +813,6 @@ namespace ConsoleInterface
 				// Go through each line of the file.
 				foreach( String Line in Txt )
 				{
-					String[] Data = null;
-
 					if( Line.Length == 0 )
 					{
 						continue;
@@ -849,7 +820,7 @@ namespace ConsoleInterface
 
 					// A line reads "size uncompressedSize startSector path [crc]", separated by
 					// spaces, so paths containing spaces will not parse correctly.
-					Data = Line.Split( new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries );
+					String[] Data = Line.Split( new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries );
 
 					if( Data.Length < 4 )
 					{
@@ -873,8 +844,7 @@ namespace ConsoleInterface
 			catch (Exception)
 			{
 				// In this case ANY exception means that we can't open the file... so we'll just assume it's out of date!
-				List<TOCInfo> Ret2 = new List<TOCInfo>();
-				return Ret2;
+				return new List<TOCInfo>();
 			}
 
 			return Ret;
@@ -888,21 +858,16 @@ namespace ConsoleInterface
 		/// <param name="BuildSettings">The settings to build with.</param>
 		private void TocGenerateCRC(List<TOCInfo> TOC, String TOCFilename, TOCSettings BuildSettings )
 		{
-			TOCInfo TOCCur = null;
-
 			String SourcePath = null;
 			FileInfo FileCur = null;
 			String BinaryDirectory = null;
 
 			// Set up
-			Color ColorGreen = Color.Green;
-			BuildSettings.WriteLine(ColorGreen, "[GENERATING CRC STARTED]");
+			BuildSettings.WriteLine(Color.Green, "[GENERATING CRC STARTED]");
 			DateTime CRCStart = DateTime.UtcNow;
 
-			foreach(TOCInfo TOCItem in TOC)
+			foreach(TOCInfo TOCCur in TOC)
 			{
-				TOCCur = TOCItem;
-
 				// Only files in the TOC that don't have a CRC yet.
 				if( !TOCCur.bIsForTOC || !TOCCur.CRC.Equals( "0" ) )
 				{
@@ -929,8 +894,7 @@ namespace ConsoleInterface
 				}
 				else
 				{
-					Color ColorBlack = Color.Black;
-					BuildSettings.WriteLine(ColorBlack, SourcePath);
+					BuildSettings.WriteLine(Color.Black, SourcePath);
 
 					// Set the CRC for this current file
 					if( FileCur.Exists )
@@ -946,8 +910,7 @@ namespace ConsoleInterface
 					{
 						object[] Params = null;
 						Params = new object[] { TOCCur.CRC };
-						Color ColorBlackCRC = Color.Black;
-						BuildSettings.WriteLine(ColorBlackCRC, "\t... {0}", Params);
+						BuildSettings.WriteLine(Color.Black, "\t... {0}", Params);
 					}
 				}
 			}
@@ -962,11 +925,9 @@ namespace ConsoleInterface
 				// Only minutes and seconds are printed, so runs of an hour or more lose their
 				// hours. Example: 75 seconds prints "1:15".
 				Params = new object[] { ElapsedCRC.Minutes.ToString(), ElapsedCRC.Seconds.ToString( "D2" ) };
-				Color ColorGreen2 = Color.Green;
-				BuildSettings.WriteLine(ColorGreen2, "Operation took {0}:{1}", Params);
+				BuildSettings.WriteLine(Color.Green, "Operation took {0}:{1}", Params);
 
-				Color ColorGreen3 = Color.Green;
-				BuildSettings.WriteLine(ColorGreen3, "[GENERATING CRC FINISHED]");
+				BuildSettings.WriteLine(Color.Green, "[GENERATING CRC FINISHED]");
 			}
 		}
 
@@ -1072,16 +1033,14 @@ namespace ConsoleInterface
 					{
 						object[] Params = null;
 						Params = new object[] { Path };
-						Color ColorBlack = Color.Black;
-						BuildSettings.WriteLine(ColorBlack, "Would create directory: '{0}'", Params);
+						BuildSettings.WriteLine(Color.Black, "Would create directory: '{0}'", Params);
 						Ret = true;
 					}
 					else
 					{
 						object[] Params = null;
 						Params = new object[] { Path };
-						Color ColorBlack = Color.Black;
-						BuildSettings.WriteLine(ColorBlack, "Creating directory: '{0}'", Params);
+						BuildSettings.WriteLine(Color.Black, "Creating directory: '{0}'", Params);
 
 						try
 						{
@@ -1089,8 +1048,7 @@ namespace ConsoleInterface
 						}
 						catch ( Exception E )
 						{
-							Color ColorRed = Color.Red;
-							BuildSettings.WriteLine(ColorRed, "Error: " + E.Message );
+							BuildSettings.WriteLine(Color.Red, "Error: " + E.Message );
 						}
 
 						DirInfo.Refresh( );
@@ -1115,8 +1073,7 @@ namespace ConsoleInterface
 				return true;
 			}
 
-			Color ColorRed2 = Color.Red;
-			BuildSettings.WriteLine(ColorRed2, "Error: Failed to find any valid target paths.");
+			BuildSettings.WriteLine(Color.Red, "Error: Failed to find any valid target paths.");
 			return false;
 		}
 
@@ -1128,8 +1085,6 @@ namespace ConsoleInterface
 		/// <returns>True if sync is successful.</returns>
 		private bool PcSync(List<List<TOCInfo>> TOCList, TOCSettings BuildSettings )
 		{
-			TOCInfo CurInfo;
-
 			List<String> CRCMismatchedFiles = new List<String>( );
 
 			List<String> TargetPaths = new List<String>( );
@@ -1139,8 +1094,7 @@ namespace ConsoleInterface
 				return false;
 			}
 
-			Color ColorGreen = Color.Green;
-			BuildSettings.WriteLine(ColorGreen, "[SYNCING WITH FOLDERS STARTED]");
+			BuildSettings.WriteLine(Color.Green, "[SYNCING WITH FOLDERS STARTED]");
 			DateTime Start = DateTime.UtcNow;
 
 			// The same target file can come up in several language TOCs or target paths; each is
@@ -1151,10 +1105,8 @@ namespace ConsoleInterface
 			{
 				foreach(List<TOCInfo> TOC in TOCList)
 				{
-					foreach(TOCInfo TOCItem in TOC)
+					foreach(TOCInfo CurInfo in TOC)
 					{
-						CurInfo = TOCItem;
-
 						String FilePath = CurInfo.FileName;
 						if (FilePath.StartsWith(@"..\"))
 						{
@@ -1193,12 +1145,10 @@ namespace ConsoleInterface
 
 			if( CRCMismatchedFiles.Count > 0 )
 			{
-				Color ColorRed = Color.Red;
-				BuildSettings.WriteLine(ColorRed, "[CRC MISMATCHED FILES]");
+				BuildSettings.WriteLine(Color.Red, "[CRC MISMATCHED FILES]");
 				foreach( String Text in CRCMismatchedFiles )
 				{
-					Color ColorRed2 = Color.Red;
-					BuildSettings.WriteLine(ColorRed2, Text);
+					BuildSettings.WriteLine(Color.Red, Text);
 				}
 			}
 
@@ -1210,16 +1160,14 @@ namespace ConsoleInterface
 				TimeSpan Elapsed = Finish.Subtract(Start);
 
 				Params = new object[] { Elapsed.Minutes.ToString(), Elapsed.Seconds.ToString( "D2" ) };
-				Color ColorGreen2 = Color.Green;
-				BuildSettings.WriteLine(ColorGreen2, "Operation took {0}:{1}", Params);
+				BuildSettings.WriteLine(Color.Green, "Operation took {0}:{1}", Params);
 
-				Color ColorGreen3 = Color.Green;
-				BuildSettings.WriteLine(ColorGreen3, "[SYNCING WITH FOLDERS FINISHED]");
+				BuildSettings.WriteLine(Color.Green, "[SYNCING WITH FOLDERS FINISHED]");
 			}
 
 			// The sync succeeds only when no file had a CRC mismatch or was missing at
 			// verification.
-			return (CRCMismatchedFiles.Count == 0) ? true : false;
+			return CRCMismatchedFiles.Count == 0;
 		}
 
 		/// <summary>
@@ -1239,8 +1187,7 @@ namespace ConsoleInterface
 				if (BuildSettings.VerboseOutput)
 				{
 					String OutputStr = "Source file: '" + SrcFile.ToString() + "' does not exist (do not copy)";
-					Color ColorGreen = Color.Green;
-					BuildSettings.WriteLine(ColorGreen, OutputStr);
+					BuildSettings.WriteLine(Color.Green, OutputStr);
 				}
 				Ret = false;
 			}
@@ -1250,8 +1197,7 @@ namespace ConsoleInterface
 				if ( BuildSettings.VerboseOutput )
 				{
 					String OutputStr = "'" + DstFile.ToString() + "' force copying (copy)";
-					Color ColorGreen = Color.Green;
-					BuildSettings.WriteLine(ColorGreen, OutputStr);
+					BuildSettings.WriteLine(Color.Green, OutputStr);
 				}
 				Ret = true;
 			}
@@ -1261,8 +1207,7 @@ namespace ConsoleInterface
 				if ( BuildSettings.VerboseOutput )
 				{
 					String OutputStr = "Dest file: '" + DstFile.ToString() + " does not exist (copy)";
-					Color ColorGreen = Color.Green;
-					BuildSettings.WriteLine(ColorGreen, OutputStr);
+					BuildSettings.WriteLine(Color.Green, OutputStr);
 				}
 				Ret = true;
 			}
@@ -1272,8 +1217,7 @@ namespace ConsoleInterface
 				if ( BuildSettings.VerboseOutput )
 				{
 					String OutputStr = "'" + DstFile.ToString() + "' is a different size (copy)";
-					Color ColorGreen = Color.Green;
-					BuildSettings.WriteLine(ColorGreen, OutputStr);
+					BuildSettings.WriteLine(Color.Green, OutputStr);
 				}
 				Ret = true;
 			}
@@ -1288,8 +1232,7 @@ namespace ConsoleInterface
 					if ( BuildSettings.VerboseOutput )
 					{
 						String OutputStr = "'" + DstFile.ToString() + "' is older (copy)";
-						Color ColorGreen = Color.Green;
-						BuildSettings.WriteLine(ColorGreen, OutputStr);
+						BuildSettings.WriteLine(Color.Green, OutputStr);
 					}
 					Ret = true;
 				}
@@ -1300,8 +1243,7 @@ namespace ConsoleInterface
 					if ( BuildSettings.VerboseOutput )
 					{
 						String OutputStr = "'" + DstFile.ToString() + "' == '" + SrcFile.ToString() + "' (do not copy)";
-						Color ColorGreen = Color.Green;
-						BuildSettings.WriteLine(ColorGreen, OutputStr);
+						BuildSettings.WriteLine(Color.Green, OutputStr);
 					}
 					Ret = false;
 				}
@@ -1345,8 +1287,7 @@ namespace ConsoleInterface
 					object[] Params = null;
 					
 					Params = new object[] { SourcePath, DestPath };
-					Color ColorBlack = Color.Black;
-					BuildSettings.WriteLine(ColorBlack, "Copying {0} to {1}", Params);
+					BuildSettings.WriteLine(Color.Black, "Copying {0} to {1}", Params);
 				}
 
 				Retries = 0;
@@ -1406,8 +1347,7 @@ namespace ConsoleInterface
 							object[] Params = null;
 							
 							Params = new object[] { ErrorCause };
-							Color ColorOrange = Color.Orange;
-							BuildSettings.WriteLine(ColorOrange, "=> NETWORK WRITE ERROR: {0}", Params);
+							BuildSettings.WriteLine(Color.Orange, "=> NETWORK WRITE ERROR: {0}", Params);
 						}
 						// Sleep 60 seconds (network hiccup retry fix)
 						System.Threading.Thread.Sleep(60000);
@@ -1418,8 +1358,7 @@ namespace ConsoleInterface
 				if ( Copied == false )
 				{
 					object[] Params = new object[] { SourceFile.Name, Retries };
-					Color ColorRed = Color.Red;
-					BuildSettings.WriteLine(ColorRed, "==> NETWORK WRITE ERROR: Failed to copy '{0}' after {1} retries 60 seconds apart.", Params);
+					BuildSettings.WriteLine(Color.Red, "==> NETWORK WRITE ERROR: Failed to copy '{0}' after {1} retries 60 seconds apart.", Params);
 				}
 
 				// Sleep after each copy (network hiccup fix)
@@ -1428,16 +1367,14 @@ namespace ConsoleInterface
 			else if( !BuildSettings.VerifyCopy )
 			{
 				object[] Params = new object[]{ SourcePath, DestPath };
-				Color ColorBlack = Color.Black;
-				BuildSettings.WriteLine(ColorBlack, "Would copy {0} to {1}", Params);
+				BuildSettings.WriteLine(Color.Black, "Would copy {0} to {1}", Params);
 			}
 			else
 			{
 				object[] Params = null;
 				
 				Params = new object[] { DestPath };
-				Color ColorBlack = Color.Black;
-				BuildSettings.WriteLine(ColorBlack, "Verifying {0}", Params);
+				BuildSettings.WriteLine(Color.Black, "Verifying {0}", Params);
 			}
 
 			// Verification runs in NoSync mode as well; there it checks the existing destination
@@ -1468,11 +1405,9 @@ namespace ConsoleInterface
 
 								if( !SrcCRC.Equals( DestCRC ) )
 								{
-									Color ColorRed = Color.Red;
-									BuildSettings.WriteLine(ColorRed, "==> ERROR: CRC Mismatch");
+									BuildSettings.WriteLine(Color.Red, "==> ERROR: CRC Mismatch");
 									
-									String Temp = "Error: CRC Mismatch for '" + DestPath + "'";
-									CRCMismatchedFiles.Add( Temp );
+									CRCMismatchedFiles.Add( "Error: CRC Mismatch for '" + DestPath + "'" );
 								}
 							}
 							else
@@ -1480,8 +1415,7 @@ namespace ConsoleInterface
 								object[] Params = null;
 								
 								Params = new object[] { DestPath };
-								Color ColorRed = Color.Red;
-								BuildSettings.WriteLine(ColorRed, "Note: No CRC available for '{0}'", Params);
+								BuildSettings.WriteLine(Color.Red, "Note: No CRC available for '{0}'", Params);
 							}
 
 							Done = true;
@@ -1492,8 +1426,7 @@ namespace ConsoleInterface
 
 							if ( BuildSettings.NoSync )
 							{
-								Color ColorOrange = Color.Orange;
-								BuildSettings.WriteLine(ColorOrange, "=> NETWORK READ ERROR\r\n");
+								BuildSettings.WriteLine(Color.Orange, "=> NETWORK READ ERROR\r\n");
 							}
 							System.Threading.Thread.Sleep(60000);
 							DestFile.Refresh();
@@ -1502,14 +1435,12 @@ namespace ConsoleInterface
 
 					if (!Done)
 					{
-						String Formatted = String.Format("Error: Missing file '{0}'", DestPath);
-						CRCMismatchedFiles.Add(Formatted);
+						CRCMismatchedFiles.Add(String.Format("Error: Missing file '{0}'", DestPath));
 
 						// Report the failure.
 						{
 							object[] Params = new object[] { DestFile.Name, Retries };
-							Color ColorRed = Color.Red;
-							BuildSettings.WriteLine(ColorRed, "==> NETWORK READ ERROR: Failed to read '{0}' after {1} retries 60 seconds apart.", Params);
+							BuildSettings.WriteLine(Color.Red, "==> NETWORK READ ERROR: Failed to read '{0}' after {1} retries 60 seconds apart.", Params);
 						}
 
 					}
@@ -1597,8 +1528,7 @@ namespace ConsoleInterface
 			// How long the file name is.
 			int FileNameLength = FileName.Length;
 
-			var RealLength = (Parts[ Parts.Length - 1 ].Length == 0) ? Parts.Length - 1 : Parts.Length;
-			int CheckLength = RealLength;
+			int CheckLength = EndsWithStar ? Parts.Length - 1 : Parts.Length;
             CurrentPartIndex = (StartsWithStar == true) ? 1 : 0;
 
 			// Loop through both strings, testing them all
@@ -1632,14 +1562,7 @@ namespace ConsoleInterface
 
 		private bool FilterDirectory(String FullPath, String Filter)
 		{
-			char[] Delimiter = null;
-			String[] DelimitedString = null;
-
-			Delimiter = new char[2];
-			Delimiter[0] = (char)('/');
-			Delimiter[1] = (char)('\\');
-
-			DelimitedString = FullPath.Split(Delimiter, StringSplitOptions.None);
+			String[] DelimitedString = FullPath.Split(new char[] { '/', '\\' }, StringSplitOptions.None);
 			// The last path segment, the file name, is left out, so only folder names are tested
 			// against the filter.
 			for (int Offset = 0; Offset < DelimitedString.Length - 1; ++Offset)
@@ -1678,8 +1601,7 @@ namespace ConsoleInterface
 		/// <returns></returns>
 		public override String ToString()
 		{
-			String ThisStr = mType.ToString();
-			return ThisStr;
+			return mType.ToString();
 		}
 
 		#endregion
@@ -1764,8 +1686,7 @@ namespace ConsoleInterface
 				object[] Params = null;
 
 				Params = new object[] { TOCPath };
-				Color ColorBlack = Color.Black;
-				BuildSettings.WriteLine(ColorBlack, "Using TOC: {0}", Params);
+				BuildSettings.WriteLine(Color.Black, "Using TOC: {0}", Params);
 			}
 
 			SyncTags = null;
@@ -1787,8 +1708,7 @@ namespace ConsoleInterface
 							object[] Params = null;
 
 							Params = new object[] { Iter.Name };
-							Color ColorBlack = Color.Black;
-							BuildSettings.WriteLine(ColorBlack, "Using tagset: {0}", Params);
+							BuildSettings.WriteLine(Color.Black, "Using tagset: {0}", Params);
 						}
 
 						break;
@@ -1800,8 +1720,7 @@ namespace ConsoleInterface
 					object[] Params = null;
 
 					Params = new object[] { TagSetName };
-					Color ColorBlack = Color.Black;
-					BuildSettings.WriteLine(ColorBlack, "No tagset found matching: {0}", Params);
+					BuildSettings.WriteLine(Color.Black, "No tagset found matching: {0}", Params);
 				}
 			}
 
@@ -1851,8 +1770,7 @@ namespace ConsoleInterface
 		[return: MarshalAs(UnmanagedType.U1)]
 		public bool TargetSync( TOCSettings BuildSettings )
 		{
-			bool Result = TargetSync(BuildSettings, (String)null);
-			return Result;
+			return TargetSync(BuildSettings, (String)null);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
