@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 
 namespace ConsoleInterface
 {
@@ -27,7 +26,6 @@ namespace ConsoleInterface
         //  TryGetBuffer will return true when a buffer is acquired.  Callers are responsible for calling ReturnBuffer
         //  after the buffer is done being asynchronously read or sent. After TryGetBuffer returns false the caller needs
         //  to get a buffer from another pool.
-        [return: MarshalAs(UnmanagedType.U1)]
         public bool TryGetBuffer(ref Buffer OutBuffer)
         {
             bool Result = false;
@@ -61,7 +59,6 @@ namespace ConsoleInterface
             }
         }
 
-        [return:MarshalAs(UnmanagedType.U1)]
         public bool OwnsBuffer(Buffer Buf)
         {
             // Ownership is decided by reference identity of the backing array.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
-using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -1767,13 +1766,11 @@ namespace ConsoleInterface
 		/// </summary>
 		/// <param name="BuildSettings">The settings to generate the TOC with</param>
 		/// <returns>TRUE if successful, otherwise FALSE</returns>
-		[return: MarshalAs(UnmanagedType.U1)]
 		public bool TargetSync( TOCSettings BuildSettings )
 		{
 			return TargetSync(BuildSettings, (String)null);
 		}
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		public bool TargetSync(TOCSettings BuildSettings, String TagSetName)
 		{
 			bool Ret = true;
@@ -1808,7 +1805,7 @@ namespace ConsoleInterface
 		/// Allows you to cleanup your resources.
 		/// </summary>
 		/// <param name="Disposing">See above</param>
-		protected virtual void Dispose( [ MarshalAs( UnmanagedType.U1 ) ] bool Disposing )
+		protected virtual void Dispose( bool Disposing )
 		{
 			// Both branches call Teardown(); the managed branch also suppresses finalization.
 			if( Disposing == true )

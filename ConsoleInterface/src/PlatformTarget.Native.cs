@@ -32,7 +32,6 @@ namespace ConsoleInterface
         /// <summary>
         /// Makes a folder, with its parents, on the target.
         /// </summary>
-        [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool MakeDirectory(string RemotePath)
         {
             MakeDirectoryDelegate MakeDirectoryOnTarget = Marshal.GetDelegateForFunctionPointer<MakeDirectoryDelegate>(mOwner.ConsoleSupport->MakeDirectory);
@@ -42,7 +41,6 @@ namespace ConsoleInterface
         /// <summary>
         /// Whether the PC file must be copied to the target, or the other way round with bReverse.
         /// </summary>
-        [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool NeedsToCopyFile(string PCFile, string RemoteFile, bool bReverse)
         {
             NeedsToCopyFileDelegate NeedsToCopy = Marshal.GetDelegateForFunctionPointer<NeedsToCopyFileDelegate>(mOwner.ConsoleSupport->NeedsToCopyFile);
@@ -52,7 +50,6 @@ namespace ConsoleInterface
         /// <summary>
         /// Copies a PC file, relative to the working folder, to the target.
         /// </summary>
-        [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool CopyFileToTarget(string PCFile, string RemoteFile)
         {
             CopyFileToTargetDelegate CopyFile = Marshal.GetDelegateForFunctionPointer<CopyFileToTargetDelegate>(mOwner.ConsoleSupport->CopyFileToTarget);

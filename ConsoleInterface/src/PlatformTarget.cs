@@ -71,7 +71,6 @@ namespace ConsoleInterface
             }
         }
 
-        [return:MarshalAs(UnmanagedType.U1)]
         public bool MakeDirectoryHierarchy(string DirectoryHierarchy)
         {
             //  Make the parent if it doesn't exist
