@@ -372,7 +372,7 @@ namespace ConsoleInterface
 		{
 			if( RootFolder == null )
 			{
-				throw new System.ArgumentNullException( "CurrentDir" );
+				throw new System.ArgumentNullException( "RootFolder" );
 			}
 
 			// Get the project relative characters. The \ is REQUIRED.
