@@ -250,17 +250,14 @@ namespace ConsoleInterface
 		/// <returns>The table of contents that it generates.</returns>
 		private List<TOCInfo> TocBuild( String TOCName, TOCSettings BuildSettings, Tag[] SyncTags, String Language )
 		{
-
 			// Output
 			{
-				object[] Params = null;
-
 				if( BuildSettings == null )
 				{
 					throw new System.ArgumentNullException( "BuildSettings" );
 				}
 
-				Params = new object[]{ TOCName };
+				object[] Params = new object[]{ TOCName };
 				BuildSettings.WriteLine( Color.Black, "Generating {0}...", Params );
 			}
 
@@ -907,8 +904,7 @@ namespace ConsoleInterface
 
 					// Write out the filename and CRC to the console.
 					{
-						object[] Params = null;
-						Params = new object[] { TOCCur.CRC };
+						object[] Params = new object[] { TOCCur.CRC };
 						BuildSettings.WriteLine(Color.Black, "\t... {0}", Params);
 					}
 				}
@@ -916,14 +912,13 @@ namespace ConsoleInterface
 
 			// Write output time
 			{
-				object[] Params = null;
 				DateTime CRCFinish = DateTime.UtcNow;
 
 				TimeSpan ElapsedCRC = CRCFinish.Subtract(CRCStart);
 
 				// Only minutes and seconds are printed, so runs of an hour or more lose their
 				// hours. Example: 75 seconds prints "1:15".
-				Params = new object[] { ElapsedCRC.Minutes.ToString(), ElapsedCRC.Seconds.ToString( "D2" ) };
+				object[] Params = new object[] { ElapsedCRC.Minutes.ToString(), ElapsedCRC.Seconds.ToString( "D2" ) };
 				BuildSettings.WriteLine(Color.Green, "Operation took {0}:{1}", Params);
 
 				BuildSettings.WriteLine(Color.Green, "[GENERATING CRC FINISHED]");
@@ -1030,15 +1025,13 @@ namespace ConsoleInterface
 					// Create the directory if needed.
 					if (BuildSettings.NoSync)
 					{
-						object[] Params = null;
-						Params = new object[] { Path };
+						object[] Params = new object[] { Path };
 						BuildSettings.WriteLine(Color.Black, "Would create directory: '{0}'", Params);
 						Ret = true;
 					}
 					else
 					{
-						object[] Params = null;
-						Params = new object[] { Path };
+						object[] Params = new object[] { Path };
 						BuildSettings.WriteLine(Color.Black, "Creating directory: '{0}'", Params);
 
 						try
@@ -1153,12 +1146,10 @@ namespace ConsoleInterface
 
 			// Write output time
 			{
-				object[] Params = null;
-
 				DateTime Finish = DateTime.UtcNow;
 				TimeSpan Elapsed = Finish.Subtract(Start);
 
-				Params = new object[] { Elapsed.Minutes.ToString(), Elapsed.Seconds.ToString( "D2" ) };
+				object[] Params = new object[] { Elapsed.Minutes.ToString(), Elapsed.Seconds.ToString( "D2" ) };
 				BuildSettings.WriteLine(Color.Green, "Operation took {0}:{1}", Params);
 
 				BuildSettings.WriteLine(Color.Green, "[SYNCING WITH FOLDERS FINISHED]");
@@ -1283,9 +1274,7 @@ namespace ConsoleInterface
 			{
 				// Report the copy
 				{
-					object[] Params = null;
-					
-					Params = new object[] { SourcePath, DestPath };
+					object[] Params = new object[] { SourcePath, DestPath };
 					BuildSettings.WriteLine(Color.Black, "Copying {0} to {1}", Params);
 				}
 
@@ -1343,9 +1332,7 @@ namespace ConsoleInterface
 						}
 
 						{
-							object[] Params = null;
-							
-							Params = new object[] { ErrorCause };
+							object[] Params = new object[] { ErrorCause };
 							BuildSettings.WriteLine(Color.Orange, "=> NETWORK WRITE ERROR: {0}", Params);
 						}
 						// Sleep 60 seconds (network hiccup retry fix)
@@ -1370,9 +1357,7 @@ namespace ConsoleInterface
 			}
 			else
 			{
-				object[] Params = null;
-				
-				Params = new object[] { DestPath };
+				object[] Params = new object[] { DestPath };
 				BuildSettings.WriteLine(Color.Black, "Verifying {0}", Params);
 			}
 
@@ -1411,9 +1396,7 @@ namespace ConsoleInterface
 							}
 							else
 							{
-								object[] Params = null;
-								
-								Params = new object[] { DestPath };
+								object[] Params = new object[] { DestPath };
 								BuildSettings.WriteLine(Color.Red, "Note: No CRC available for '{0}'", Params);
 							}
 
@@ -1682,9 +1665,7 @@ namespace ConsoleInterface
 
 			// Replay detail
 			{
-				object[] Params = null;
-
-				Params = new object[] { TOCPath };
+				object[] Params = new object[] { TOCPath };
 				BuildSettings.WriteLine(Color.Black, "Using TOC: {0}", Params);
 			}
 
@@ -1704,9 +1685,7 @@ namespace ConsoleInterface
 
 						// Replay detail
 						{
-							object[] Params = null;
-
-							Params = new object[] { Iter.Name };
+							object[] Params = new object[] { Iter.Name };
 							BuildSettings.WriteLine(Color.Black, "Using tagset: {0}", Params);
 						}
 
@@ -1716,9 +1695,7 @@ namespace ConsoleInterface
 
 				if (SyncTags == null)
 				{
-					object[] Params = null;
-
-					Params = new object[] { TagSetName };
+					object[] Params = new object[] { TagSetName };
 					BuildSettings.WriteLine(Color.Black, "No tagset found matching: {0}", Params);
 				}
 			}
